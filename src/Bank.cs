@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Attached component with no behaviour of its own.
+/// </summary>
+public class Bank : MonoBehaviour
+{
+    
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Instruction : MonoBehaviour
+{
+    public void showInstruction()
+    {
+        Utils.ShowScreen("Instruction");
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PauseButtonController : MonoBehaviour
+{
+    public bool IsOfflineGameMode()
+    {
+        return BoardData.instance.IsOfflineMode;
+    }
+}
