@@ -25,7 +25,7 @@ namespace UnityEngine
         // Raised by Reset so stand-ins can clear their own state; kept across resets.
         public static event Action OnReset;
 
-        class InvokeEntry { public MonoBehaviour target; public string method; public float due, repeat; }
+        class InvokeEntry { public MonoBehaviour target; public string method; public float due; }
 
         // Queues work for the main thread (e.g. the end of a web request); runs at the start of the next frame.
         public static void Post(Action action) => mainThread.Enqueue(action);
@@ -40,8 +40,7 @@ namespace UnityEngine
             foreach (var c in snapshot)
                 if (c is Behaviour b && b.live && !b.started && !b.destroyed) { b.started = true; Messages.Send(b, "Start"); }
             phase = Phase.Fixed;
-            CallAll(snapshot, "FixedUpdate");
-            RunCoroutines();
+            if (Time.deltaTime > 0f) { CallAll(snapshot, "FixedUpdate"); RunCoroutines(); }
             phase = Phase.Update;
             CallAll(snapshot, "Update");
             RunInvokes();
@@ -97,20 +96,19 @@ namespace UnityEngine
         #endregion
 
         #region Invoke
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
             if (Messages.Find(target.GetType(), method, 0) == null) { Debug.LogError("Trying to Invoke method: " + target.GetType().Name + "." + method + " couldn't be called."); return; }
-            invokes.Add(new InvokeEntry { target = target, method = method, due = Time.time + delay, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = target, method = method, due = Time.time + delay });
         }
-        internal static void CancelInvokes(Component target, string method = null) => invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour target, string method) => invokes.Any(i => i.target == (object)target && i.method == method);
+        internal static void CancelInvokes(Component target) => invokes.RemoveAll(i => i.target == (object)target);
 
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
             {
                 if (i.due > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeat > 0f) i.due += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (!i.target.destroyed) Messages.Send(i.target, i.method);
             }
         }
@@ -192,8 +190,6 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         // Time the frame loop has run (the sum of its unscaled steps).
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        internal static float levelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -208,7 +204,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = smoothDeltaTime = levelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = smoothDeltaTime = 0f;
             smooth = -1f; timeScale = 1f; fixedDeltaTime = 0.02f; frameCount = 0;
         }
     }
@@ -243,32 +239,10 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() { isDone = true; }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -287,15 +261,8 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
     }
 }

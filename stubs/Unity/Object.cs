@@ -50,10 +50,8 @@ namespace UnityEngine
         #endregion
 
         #region Find
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type) => FindAll(type).FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => (T)FindAll(typeof(T)).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindAll(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => FindAll(type).ToArray();
         static IEnumerable<Object> FindAll(Type type)
         {
             foreach (var go in Engine.gameObjects.ToArray())
@@ -72,7 +70,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Clone(original, parent, instantiateInWorldSpace, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation);
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
 
         static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
         {
@@ -133,23 +130,33 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (var fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (fi.IsDefined(typeof(NonSerializedAttribute)) || fi.IsInitOnly && t.Assembly != stubs || typeof(Delegate).IsAssignableFrom(fi.FieldType)) continue;
-                    if (t.Assembly == stubs || fi.IsPublic || fi.IsDefined(typeof(SerializeField), true)) list.Add(fi);
+                    if (fi.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(fi.FieldType)) continue;
+                    if (t.Assembly == stubs || !fi.IsInitOnly && (fi.IsPublic || fi.IsDefined(typeof(SerializeField), true)) && Serialized(fi.FieldType)) list.Add(fi);
                 }
             return cache[type] = list.ToArray();
         }
+
+        // The field types Unity serializes; other fields keep what the copy's own initializers gave them.
+        static bool Serialized(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Element(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Element(t.GetGenericArguments()[0]);
+            return Element(t);
+        }
+        static bool Element(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType && !t.IsGenericType
+            || typeof(Object).IsAssignableFrom(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t) || t.IsClass && t.IsDefined(typeof(SerializableAttribute), false);
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (var f in Fields(src.GetType()))
             {
                 if (f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(Object)) continue;
-                f.SetValue(dst, CopyValue(f.GetValue(src), map, f.DeclaringType.Assembly == stubs));
+                f.SetValue(dst, CopyValue(f.GetValue(src), map));
             }
             if (src is Behaviour sb) ((Behaviour)dst).enabledRaw = sb.enabled;
         }
 
-        static object CopyValue(object v, Dictionary<object, object> map, bool stubOwned)
+        static object CopyValue(object v, Dictionary<object, object> map)
         {
             if (v == null || v is string) return v;
             Type t = v.GetType();
@@ -159,23 +166,23 @@ namespace UnityEngine
             if (v is Array a)
             {
                 var na = Array.CreateInstance(t.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, stubOwned), i);
+                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
                 return na;
             }
             if (v is IList l && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var nl = (IList)Activator.CreateInstance(t);
-                foreach (var e in l) nl.Add(CopyValue(e, map, stubOwned));
+                foreach (var e in l) nl.Add(CopyValue(e, map));
                 return nl;
             }
-            if (t.IsDefined(typeof(SerializableAttribute), false))
+            if (t.IsClass && (t.IsDefined(typeof(SerializableAttribute), false) || v is Events.UnityEventBase))
             {
                 object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                     ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 CopyFields(v, n, map);
                 return n;
             }
-            return stubOwned ? v : null;
+            return v;
         }
     }
 
@@ -260,7 +267,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in components) if (c is T t && !c.destroyed) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -281,12 +287,6 @@ namespace UnityEngine
         {
             for (Transform t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
             return default;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent) if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
         }
         #endregion
 
@@ -346,14 +346,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(methodName, value, options);
 
         internal virtual bool WantsEnabled => true;
@@ -390,7 +388,6 @@ namespace UnityEngine
             get => enabledRaw;
             set { if (enabledRaw == value) return; enabledRaw = value; if (gameObject != null) Refresh(gameObject.activeInHierarchy); }
         }
-        public bool isActiveAndEnabled => enabledRaw && gameObject != null && gameObject.activeInHierarchy;
         internal override bool WantsEnabled => enabledRaw;
     }
 
@@ -421,11 +418,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
-        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvokes(this);
-        public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.loaded;
         public bool IsValid() => data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             var d = data;
@@ -42,9 +41,7 @@ namespace UnityEngine.SceneManagement
         static SceneData active, building;
         static readonly SceneData dontDestroy = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, loaded = true };
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         // Registers the code that builds a scene; buildIndex -1 takes the next free index.
         public static void RegisterScene(string name, Action build, int buildIndex = -1)
@@ -54,20 +51,14 @@ namespace UnityEngine.SceneManagement
             registered.Add((name, buildIndex, build));
         }
 
-        public static int sceneCount => loadedScenes.Count;
-        public static int sceneCountInBuildSettings => registered.Count;
         public static Scene GetActiveScene() => new Scene(Active);
         public static bool SetActiveScene(Scene scene)
         {
             if (scene.data == null || !scene.data.loaded || scene.data == dontDestroy) return false;
-            var old = Active;
             active = scene.data;
-            if (old != active) activeSceneChanged?.Invoke(new Scene(old), scene);
             return true;
         }
         public static Scene GetSceneByName(string name) => new Scene(loadedScenes.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)));
-        public static Scene GetSceneByBuildIndex(int index) => new Scene(loadedScenes.FirstOrDefault(s => s.buildIndex == index));
-        public static Scene GetSceneAt(int index) => new Scene(loadedScenes[index]);
 
         static SceneData Active
         {
@@ -82,18 +73,15 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(registered.FirstOrDefault(r => r.index == sceneBuildIndex).name ?? "#" + sceneBuildIndex, mode);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             var entry = registered.FirstOrDefault(r => string.Equals(r.name, sceneName, StringComparison.OrdinalIgnoreCase));
             if (entry.build == null)
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
-                return null;
+                return;
             }
-            var op = new AsyncOperation();
-            pending.Enqueue(() => { Load(entry.name, entry.index, entry.build, mode); op.Complete(); });
-            return op;
+            pending.Enqueue(() => Load(entry.name, entry.index, entry.build, mode));
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
@@ -129,10 +117,8 @@ namespace UnityEngine.SceneManagement
             finally { Engine.activationSuspended--; building = null; }
             data.loaded = true;
             foreach (var root in new Scene(data).GetRootGameObjects()) root.RefreshActive();
-            if (mode == LoadSceneMode.Single) Time.levelLoadTime = Time.time;
             foreach (var c in Engine.components.ToArray())
                 if (c is MonoBehaviour mb && mb.live && !mb.destroyed) Messages.Send(mb, "OnLevelWasLoaded", new object[] { index });
-            sceneLoaded?.Invoke(new Scene(data), mode);
         }
 
         static void Unload(SceneData data)
@@ -158,7 +144,7 @@ namespace UnityEngine.SceneManagement
         {
             loadedScenes.Clear(); pending.Clear();
             active = building = null;
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            sceneUnloaded = null;
         }
     }
 }
