@@ -1,0 +1,15 @@
+// Stand-in for TextMesh Pro (TMPro): UI text that keeps its string and colour.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_text = string.Empty;
+
+        public virtual string text { get { return m_text; } set { m_text = value; } }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+}
