@@ -15,7 +15,7 @@ namespace UnityEngine
 
         private readonly List<State> states = new List<State>();
         private readonly List<Transition> transitions = new List<Transition>();
-        private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+        [System.NonSerialized] private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         private State current;
         private float stateTime;
         private bool eventSent;

@@ -18,7 +18,7 @@ namespace UnityEngine
         [SerializeField] private AudioClip m_Clip;
         private float position;
         private bool playing;
-        private readonly List<float> oneShots = new List<float>();
+        [System.NonSerialized] private readonly List<float> oneShots = new List<float>();
 
         public float volume = 1f;
         public bool mute;

@@ -39,14 +39,15 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        private readonly Dictionary<int, float> weights = new Dictionary<int, float>();
+        private readonly List<float> weights = new List<float>();
 
         public void SetBlendShapeWeight(int index, float value)
         {
             if (index < 0) { Debug.LogError("Array index (" + index + ") is out of bounds"); return; }
+            while (weights.Count <= index) weights.Add(0f);
             weights[index] = value;
         }
 
-        public float GetBlendShapeWeight(int index) { float w; return weights.TryGetValue(index, out w) ? w : 0f; }
+        public float GetBlendShapeWeight(int index) { return index >= 0 && index < weights.Count ? weights[index] : 0f; }
     }
 }

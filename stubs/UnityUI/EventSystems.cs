@@ -4,7 +4,7 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive() { return isActiveAndEnabled; }
+        public virtual bool IsActive() { return enabled && gameObject.activeInHierarchy; }
     }
 
     public interface IEventSystemHandler { }

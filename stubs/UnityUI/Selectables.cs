@@ -30,7 +30,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
-        public class ButtonClickedEvent : UnityEvent { }
+        [System.Serializable] public class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
@@ -44,7 +44,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        public class ToggleEvent : UnityEvent<bool> { }
+        [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] private ToggleGroup m_Group;
@@ -75,7 +75,7 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive()
+            if (m_Group != null && m_Group.IsActive() && IsActive()
                 && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
             {
                 m_IsOn = true;
@@ -93,7 +93,7 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         [SerializeField] private bool m_AllowSwitchOff;
-        protected List<Toggle> m_Toggles = new List<Toggle>();
+        [System.NonSerialized] protected List<Toggle> m_Toggles = new List<Toggle>();
 
         public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
 
@@ -131,8 +131,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
+        [System.Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [System.Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
