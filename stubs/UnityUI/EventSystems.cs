@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.EventSystems: the UI base behaviour and the pointer-click handler that
-// the start calls to click a control.
+// Stand-in for UnityEngine.EventSystems: the UI base behaviour and the pointer handlers that the
+// start calls to click a control.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
@@ -12,6 +12,16 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler
     {
         void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
     }
 
     public class EventSystem : UIBehaviour
