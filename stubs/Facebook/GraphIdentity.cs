@@ -45,11 +45,11 @@ namespace Facebook.Unity
             return node == "me" || node == Id;
         }
 
-        /// <summary>The user's fields for a "fields=" list; without one the Graph returns only id and name.</summary>
+        /// <summary>The user's fields for a "fields=" list (id always comes too); without one the Graph returns only id and name.</summary>
         public Dictionary<string, object> Fields(string fields, out string error)
         {
             error = null;
-            var result = new Dictionary<string, object>();
+            var result = new Dictionary<string, object> { ["id"] = Id };
             foreach (string field in SplitTopLevel(string.IsNullOrEmpty(fields) ? "id,name" : fields))
             {
                 int cut = field.IndexOfAny(new[] { '.', '{', '(' });
@@ -58,7 +58,7 @@ namespace Facebook.Unity
                 switch (name)
                 {
                     case "": break;
-                    case "id": result["id"] = Id; break;
+                    case "id": break;
                     case "name": result["name"] = Name; break;
                     case "first_name": result["first_name"] = space < 0 ? Name : Name.Substring(0, space); break;
                     case "last_name": result["last_name"] = space < 0 ? "" : Name.Substring(space + 1); break;
