@@ -59,7 +59,17 @@ namespace UnityEngine.Purchasing
     public class IAPButton : MonoBehaviour
     {
         [Serializable] public class OnPurchaseCompletedEvent : UnityEvent<Product> { }
-        [Serializable] public class OnPurchaseFailedEvent : UnityEvent<Product, PurchaseFailureReason> { }
+        [Serializable]
+        public class OnPurchaseFailedEvent : UnityEventBase
+        {
+            public void AddListener(Action<Product, PurchaseFailureReason> call) { Add(call); }
+            public void RemoveListener(Action<Product, PurchaseFailureReason> call) { Remove(call); }
+            public void Invoke(Product product, PurchaseFailureReason reason)
+            {
+                foreach (Action<Product, PurchaseFailureReason> call in Snapshot())
+                    call(product, reason);
+            }
+        }
 
         /// <summary>The project's addition: a PC player buys through a web checkout instead of the store.</summary>
         public static event Action<int> OnPurchaseFromPC;
