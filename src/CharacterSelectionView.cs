@@ -114,7 +114,7 @@ public class CharacterSelectionView : MonoBehaviour
         //check if sufficient dolars
         if(UserProfileModel.instance.goldolars>2){
             BuyComplete(currAvtarId);
-            Utils.UpdateGoldDollars(2);
+            Utils.UpdateGoldDollars(2, false);
         } else{
             Utils.CreateMessageBox(true, "You do not have sufficient Gold Doller to buy.");
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Facebook.Unity;
+using Config;
 
 /// <summary>
 /// Bridges the Facebook SDK and the login API: the SDK's result only triggers a detail load, and
@@ -113,7 +114,7 @@ public class FacebookController : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("deviceId", SystemInfo.deviceUniqueIdentifier);
-        form.AddField("platform_id", ((int)Platform.FACEBOOK));
+        form.AddField("platform_id", ((int)Platform.FB));
         form.AddField("email", fbModel.email);
         form.AddField("name", fbModel.flName);
         // The display name is sent as both name and username.

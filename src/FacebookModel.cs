@@ -54,7 +54,7 @@ public class FacebookModel : MonoBehaviour
 
     public void GetFBDetails()
     {
-        FB.API("/" + userId + "?name,email", HttpMethod.GET, HandleUserDetailsRequest);
+        FB.API("/" + userId + "?fields=name,email", HttpMethod.GET, HandleUserDetailsRequest);
         FB.API("/" + userId + "/picture?type=square&height=" + 128 + "&width=" + 128, HttpMethod.GET, HandleProfilePicRequest);
     }
 

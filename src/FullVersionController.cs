@@ -37,7 +37,7 @@ public class FullVersionController : MonoBehaviour
 
     private void FullVersionSuccess(object data)
     {
-        MessageBoxView mb = Utils.CreateMessageBox(true, "Full Version purchased successfully!", false);
+        MessageBox mb = Utils.CreateMessageBox(true, "Full Version purchased successfully!", false);
         mb.OnOkClicked += CloseScreen;
         OnResetMainMenu();
     }

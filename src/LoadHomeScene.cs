@@ -6,7 +6,6 @@ using Photon.Pun;
 using Photon.Realtime;
 using AppleAuth;
 using Config;
-using ScreenIDs = Config.ScreenIDs;
 
 
 public class LoadHomeScene : MonoBehaviour

@@ -17,7 +17,7 @@ public class LoginController : MonoBehaviour
     {
         get
         {
-            bool platform = PlayerPrefs.HasKey("platform") && PlayerPrefs.GetInt("platform") == ((int)Platform.FACEBOOK);
+            bool platform = PlayerPrefs.HasKey("platform") && PlayerPrefs.GetInt("platform") == ((int)Platform.FB);
             return FB.IsLoggedIn || platform;
         }
     }
@@ -130,7 +130,7 @@ public class LoginController : MonoBehaviour
             WWWForm form = new WWWForm();
             form.AddField("username", username);
             form.AddField("password", password);
-            form.AddField("platform_id", ((int)Platform.EMAIL));
+            form.AddField("platform_id", ((int)Platform.NORMAL));
             form.AddField("deviceId", SystemInfo.deviceUniqueIdentifier);
             ProcessAPI(loginURL, form);
         }

@@ -114,10 +114,10 @@ public class RealWalletView : MonoBehaviour
         // If cancel is selected
         if (obj.ToString() != "USE")
         {
-            realAmountRequired = -1;
+            currentAttackInfo.amount = -1;
         }
 
-        // USE and CANCEL both send the same stored attack info.
+        // CANCEL sends amount -1: no real bucks are spent and the attack is not survived.
         OnCallRealBucksUsageRPC(currentAttackInfo);
         ShowHideUI(false);
     }

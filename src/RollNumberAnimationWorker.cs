@@ -5,7 +5,6 @@ using System;
 using TMPro;
 using DG.Tweening;
 using UnityEngine;
-using SynchroObjects = Config.SynchroObjects;
 
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI_ChildScreensWithTransitions.Masks;
 using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;

@@ -1402,7 +1402,7 @@ namespace LorvoNex
                 if (isMyPlayer)
                 {
                     int userBalance = playerController.RealSkullybucks;
-                    Utils.UpdateMelsavoBucks(attackInfo.amount);
+                    Utils.UpdateMelsavoBucks(attackInfo.amount, false);
                     Utils.ShowLoading(false);
                     OnUpdateRealMelsavoBucksView(playerController.RealSkullybucks, userBalance);                    
                 }
