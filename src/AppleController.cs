@@ -1,8 +1,5 @@
 using UnityEngine;
 using AppleAuth;
-using AppleAuth.Enums;
-using AppleAuth.Interfaces;
-using AppleAuth.Native;
 using Config;
 
 /// <summary>
@@ -17,25 +14,18 @@ public class AppleController : MonoBehaviour
     public delegate void LoginFailed(string msg);
     public static event LoginFailed OnLoginFailed;
 
-    IAppleAuthManager appleAuthManager;
+    AppleAuthManager appleAuthManager;
 
     void Awake()
     {
         LoginView.OnAppleLogin += HandleAppleLogin;
         if (AppleAuthManager.IsCurrentPlatformSupported)
-            appleAuthManager = new AppleAuthManager(new PayloadDeserializer());
+            appleAuthManager = new AppleAuthManager();
     }
 
     void OnDestroy()
     {
         LoginView.OnAppleLogin -= HandleAppleLogin;
-    }
-
-    void Update()
-    {
-        // The manager delivers its callbacks from Update.
-        if (appleAuthManager != null)
-            appleAuthManager.Update();
     }
 
     void HandleAppleLogin()
@@ -47,22 +37,12 @@ public class AppleController : MonoBehaviour
         }
 
         Utils.ShowLoading(true);
-        AppleAuthLoginArgs loginArgs = new AppleAuthLoginArgs(LoginOptions.IncludeEmail | LoginOptions.IncludeFullName);
-        appleAuthManager.LoginWithAppleId(loginArgs, LoginSuccess, LoginError);
+        appleAuthManager.LoginWithAppleId(LoginSuccess, LoginError);
     }
 
-    void LoginSuccess(ICredential credential)
+    void LoginSuccess(AppleIdCredential appleIdCredential)
     {
-        IAppleIDCredential appleIdCredential = credential as IAppleIDCredential;
-        if (appleIdCredential == null)
-        {
-            LoginError(null);
-            return;
-        }
-
-        string name = "";
-        if (appleIdCredential.FullName != null)
-            name = (appleIdCredential.FullName.GivenName + " " + appleIdCredential.FullName.FamilyName).Trim();
+        string name = appleIdCredential.FullName ?? "";
 
         WWWForm form = new WWWForm();
         form.AddField("deviceId", SystemInfo.deviceUniqueIdentifier);
@@ -75,7 +55,7 @@ public class AppleController : MonoBehaviour
         OnProcessLogin(form);
     }
 
-    void LoginError(IAppleError error)
+    void LoginError(string error)
     {
         Utils.ShowLoading(false);
         OnLoginFailed("Apple Login Failed.");
