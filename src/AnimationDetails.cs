@@ -10,6 +10,7 @@ using Config;
 public class AnimationDetails
 {
     public Effect effect;
+    public Events playOn = Events.ON_ENABLE;
     public GameObject obj;
     public Vector3 initialScale = Vector3.zero;
     public float delay = 0f;

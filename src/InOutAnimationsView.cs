@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using Config;
 
 /// <summary>
-/// Plays its entrance effects through InOutAnimationController each time it is enabled. An effect
-/// without an object plays on this one.
+/// Plays its entrance effects through InOutAnimationController when it is enabled or the pointer
+/// enters or leaves it, as each effect's playOn says. An effect without an object plays on this one.
 /// </summary>
-public class InOutAnimationsView : MonoBehaviour
+public class InOutAnimationsView : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
     public delegate void ProcessAnimation(AnimationDetails details);
     public static event ProcessAnimation OnProcessAnimation;
@@ -14,11 +16,28 @@ public class InOutAnimationsView : MonoBehaviour
 
     void OnEnable()
     {
+        Play(Events.ON_ENABLE);
+    }
+
+    public void OnPointerEnter(PointerEventData eventData)
+    {
+        Play(Events.ON_POINTER_ENTER);
+    }
+
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        Play(Events.ON_POINTER_EXIT);
+    }
+
+    void Play(Events trigger)
+    {
         if (OnProcessAnimation == null)
             return;
 
         foreach (AnimationDetails details in animations)
         {
+            if (details.playOn != trigger)
+                continue;
             if (details.obj == null)
                 details.obj = gameObject;
             OnProcessAnimation(details);
