@@ -227,8 +227,8 @@ public class AIMoveHelper : MonoBehaviour
     {
         int nextBase = BoardData.instance.GetNextBase(myPlayer.currentTileIndex, myPlayer.level, 1,false);
 
-        // The index returned by GetNextBase is used directly in tiles and must be in range.
-        BoardTile nextBaseTile = BoardData.instance.tiles[nextBase].GetComponent<BoardTile>();
+        // GetNextBase gives the distance from the current tile, so the base's index is offset by it.
+        BoardTile nextBaseTile = BoardData.instance.tiles[myPlayer.currentTileIndex + nextBase].GetComponent<BoardTile>();
         bool Hit_Enemy = nextBaseTile.HasEnemy(myPlayer.PlayerLevelObject.obj.GetComponent<PlayerObj>());
 
         return Hit_Enemy;

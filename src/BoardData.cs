@@ -408,9 +408,9 @@ public class BoardData : MonoBehaviour {
   public int GetLastBase(int currentTileIndex, Config.Level level) {
     int flag = 0;
 
-    if (level == Config.Level.SILVER) {
-      // The middle of baseTiles marks the end of the silver lap, and gold ends on the second
-      // position of the first base.
+    if (level == Config.Level.BASERUNNER) {
+      // The middle of baseTiles marks the end of the baserunner lap, and the killer ends on the
+      // second position of the first base.
       flag = baseTiles[baseTiles.Count / 2].GetComponent<BoardTile>().locatorIndexes[0];
     } else {
       flag = baseTiles[0].GetComponent<BoardTile>().locatorIndexes[1];
@@ -420,7 +420,7 @@ public class BoardData : MonoBehaviour {
 
   public int GetLastBaseIndex(Config.Level level) {
     int flag = 0;
-    if (level == Config.Level.SILVER) {
+    if (level == Config.Level.BASERUNNER) {
       flag = baseTiles[baseTiles.Count / 2].GetComponent<BoardTile>().locatorIndexes[0];
     } else {
       flag = baseTiles[0].GetComponent<BoardTile>().locatorIndexes[1];

@@ -435,8 +435,8 @@ public class BoardTile : MonoBehaviour
 
     bool PlayerNotInTeam(PlayerObj obj)
     {
-        // In DEFAULT games every other piece counts as an enemy.
-        if (GameModel.instance.gameType == Config.GameType.DEFAULT) return true;
+        // In VS_PLAYER games every other piece counts as an enemy.
+        if (GameModel.instance.gameType == Config.GameType.VS_PLAYER) return true;
         int myTeam = obj.myPlayer.teamId;
         for (int i = 0; i < playerObjLst.Count; i++)
         {

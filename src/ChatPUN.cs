@@ -60,7 +60,7 @@ public class ChatPUN : MonoBehaviour
 
             if (testTeamChat == false)
             {
-                if (lstChannels[i].name == "Private" && GameModel.instance.gameType == GameMode.SINGLE)
+                if (lstChannels[i].name == "Private" && GameModel.instance.gameType == GameType.VS_PLAYER)
                 {
                     lstChannels[i].SetActive(false);
                 }

@@ -442,12 +442,12 @@ public class PhotonController : PhotonControllerHelper
     /// </summary>
     private void AfterJoinFailed()
     {
-        bool isFriendsOrRejoin = model.Mode == Config.GameMode.PLAY_WITH_FRIENDS_FAMILY || model.FromRejoinRoom;
+        bool isFriendsOrRejoin = model.IsPrivateRoom || model.FromRejoinRoom;
 
         if (isFriendsOrRejoin)
         {
             Utils.ShowLoading(false);
-            string msg = model.Mode == Config.GameMode.PLAY_WITH_FRIENDS_FAMILY ? "Error joining friends room. Try Again!" : "Last session expired! Try joining new room.";
+            string msg = model.IsPrivateRoom ? "Error joining friends room. Try Again!" : "Last session expired! Try joining new room.";
             Utils.CreateMessageBox(true, msg, false);
             Utils.DeletePlayerPrefs("room_name");
         }

@@ -90,7 +90,7 @@ public class PhotonModel : PhotonModelHelper
                    {"ptID", PlatformId},
                    {"fbID", FBUserId},
                    {"colors_selected",""},
-                   {"userIdsInRoom", ""},
+                   {"activeUsers", ""},
                    {"st", state},
                    {"md", Mode.ToString()},
                    {"isGameOn","0"},
@@ -269,7 +269,7 @@ public class PhotonModel : PhotonModelHelper
         string _result = "";
         for (int i = 0; i < length; i++)
         {
-            char m = (char)Random.Range(96, 122);
+            char m = (char)Random.Range(97, 123);
             _result += m;
         }
         return _result;

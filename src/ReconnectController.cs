@@ -95,13 +95,13 @@ public class ReconnectController : MonoBehaviour
 
         GameModel gameModel = GameModel.instance;
 
-        gameModel.FriendsRoomName = GameModel.instance.FriendsRoomName;
-        gameModel.FromCreateFriendsRoom = GameModel.instance.FromCreateFriendsRoom;
-        gameModel.gameType = GameModel.instance.gameType;
-        gameModel.isGameOn = GameModel.instance.isGameOn;
-        gameModel.mode = GameModel.instance.mode;
-        gameModel.roomType = GameModel.instance.roomType;
-        gameModel.totalPlayers = GameModel.instance.totalPlayers;
+        gameModel.FriendsRoomName = syncData.gameDetails.friendsRoomName;
+        gameModel.FromCreateFriendsRoom = syncData.gameDetails.fromCreateFriendsRoom;
+        gameModel.gameType = syncData.gameDetails.gameType;
+        gameModel.isGameOn = syncData.gameDetails.isGameOn;
+        gameModel.mode = syncData.gameDetails.mode;
+        gameModel.roomType = syncData.gameDetails.roomType;
+        gameModel.totalPlayers = syncData.gameDetails.totalPlayers;
 
         int i = 0;
         // The tile details list must have at least as many entries as there are tiles.

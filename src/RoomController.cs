@@ -80,6 +80,12 @@ public class RoomController : UnityEngine.MonoBehaviour
         //otherwise
         OnJoinRoomSuccess();
         Utils.ShowLoading(false);
+        // A player coming back to a stored room waits for the game's sync data instead.
+        if (model.FromRejoinRoom)
+        {
+            OnRejoinRoom(userExists);
+            return;
+        }
         PhotonModel.instance.SetActivePlayersRoomProperty();
 
         if (GameModel.instance.IsPlayWithFriends && !GameModel.instance.FromCreateFriendsRoom)
