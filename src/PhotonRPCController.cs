@@ -87,6 +87,8 @@ public class PhotonRPCController : MonoBehaviourPun
             AttackTeamPlayerView.OnCallAttackTeamPlayerRPC += SendAttackTeamPlayer;
             RealWalletView.OnCallRealBucksUsageRPC += SendRealBucksUsage;
             LendMoneyView.OnCallLendMoneyRPC += SendLendMoney;
+            BorrowMoneyController.OnCallBorrowMoneyRPC += SendBorrowMoney;
+            Utils.OnSendMsgToAllPlayer += SendStatusMsg;
             DiceController.OnCallRollDiceMsgRPC += SendRollDiceMsg;
             DiceController.OnCallSwitchPlayerTurnRPC += SendSwitchPlayerTurn;
             DiceController.OnCallMoveDiceCollidersAwayRPC += SendMoveDiceCollidersAway;
@@ -117,6 +119,8 @@ public class PhotonRPCController : MonoBehaviourPun
             AttackTeamPlayerView.OnCallAttackTeamPlayerRPC -= SendAttackTeamPlayer;
             RealWalletView.OnCallRealBucksUsageRPC -= SendRealBucksUsage;
             LendMoneyView.OnCallLendMoneyRPC -= SendLendMoney;
+            BorrowMoneyController.OnCallBorrowMoneyRPC -= SendBorrowMoney;
+            Utils.OnSendMsgToAllPlayer -= SendStatusMsg;
             DiceController.OnCallRollDiceMsgRPC -= SendRollDiceMsg;
             DiceController.OnCallSwitchPlayerTurnRPC -= SendSwitchPlayerTurn;
             DiceController.OnCallMoveDiceCollidersAwayRPC -= SendMoveDiceCollidersAway;
@@ -231,6 +235,10 @@ public class PhotonRPCController : MonoBehaviourPun
     }
 
     void SendLendMoney(int amount, int teamId, int turnId) { Send("LendMoneyRPC", amount, teamId, turnId); }
+
+    void SendBorrowMoney(int teamId, int requestingTurnId) { Send("BorrowMoneyRPC", teamId, requestingTurnId); }
+
+    void SendStatusMsg(string msg) { Send("StatusMsgRPC", msg); }
 
     void SendRollDiceMsg(int cameraAnimation) { Send("RollDiceMsgRPC", cameraAnimation); }
 
