@@ -55,6 +55,13 @@ public class ShuffleCards : MonoBehaviour
     /// </summary>
     void DrawCard(string deckColor)
     {
+        // A player who rejoined missed the start; the order comes from the synced game instead.
+        if (silverDeck.Count == 0 || goldDeck.Count == 0)
+        {
+            BoardData.instance.SetDecks(BoardData.instance.deckDataStr);
+            CreateDeck();
+        }
+
         DeckColor deck = (DeckColor)Enum.Parse(typeof(DeckColor), deckColor);
         if (deck == DeckColor.SILVER)
         {
