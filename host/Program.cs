@@ -152,41 +152,25 @@ public static class Program
         if (!t.gameObject.activeSelf)
             return;
         string what = null;
-        bool labelled = false;
+        Transform caption = null;
         Button b = t.GetComponent<Button>();
         Toggle tg = t.GetComponent<Toggle>();
         InputField input = t.GetComponent<InputField>();
-        if (b != null)
+        if (b != null || tg != null)
         {
-            what = "[button" + (b.interactable ? "" : ", off") + "] " + Label(t);
-            labelled = true;
-        }
-        else if (tg != null)
-        {
-            what = "[toggle " + (tg.isOn ? "on" : "off") + "] " + Label(t);
-            labelled = true;
+            caption = Caption(t);
+            string label = caption != null ? " \"" + Flat(TextOf(caption)) + "\"" : "";
+            what = b != null ? "[button" + (b.interactable ? "]" : ", off]") + label : "[toggle " + (tg.isOn ? "on]" : "off]") + label;
         }
         else if (input != null)
-        {
             what = "[input] \"" + input.text + "\"";
-            labelled = true;
-        }
-        else
-        {
-            string text = TextOf(t);
-            if (!string.IsNullOrEmpty(text))
-                what = "\"" + text.Replace("\n", "\\n") + "\"";
-        }
+        else if (!string.IsNullOrEmpty(TextOf(t)))
+            what = "\"" + Flat(TextOf(t)) + "\"";
         if (what != null)
             sb.Append(PathOf(t)).Append("  ").Append(what).Append('\n');
         for (int i = 0; i < t.childCount; i++)
-        {
-            Transform c = t.GetChild(i);
-            // the caption of a button/toggle is printed with it
-            if (labelled && c.GetComponent<Button>() == null && c.GetComponent<Toggle>() == null && c.childCount == 0 && TextOf(c) != null)
-                continue;
-            Describe(c, sb);
-        }
+            if (t.GetChild(i) != caption)
+                Describe(t.GetChild(i), sb);
     }
 
     static string TextOf(Transform t)
@@ -198,19 +182,23 @@ public static class Program
         return tmp != null ? tmp.text : null;
     }
 
-    static string Label(Transform t)
+    static string Flat(string text)
     {
-        string own = TextOf(t);
-        if (!string.IsNullOrEmpty(own))
-            return "\"" + own + "\"";
+        return text.Replace("\n", "\\n");
+    }
+
+    // The text a button or toggle shows: its own, or its first active child's that has only text.
+    static Transform Caption(Transform t)
+    {
+        if (!string.IsNullOrEmpty(TextOf(t)))
+            return null;
         for (int i = 0; i < t.childCount; i++)
         {
             Transform c = t.GetChild(i);
-            string text = c.gameObject.activeSelf ? TextOf(c) : null;
-            if (!string.IsNullOrEmpty(text))
-                return "\"" + text.Replace("\n", "\\n") + "\"";
+            if (c.gameObject.activeSelf && c.childCount == 0 && !string.IsNullOrEmpty(TextOf(c)))
+                return c;
         }
-        return "";
+        return null;
     }
 
     static void Click(string path)
@@ -230,16 +218,15 @@ public static class Program
                 b.onClick.Invoke();
             return;
         }
+        if (t.GetComponent<Toggle>() != null)
+        {
+            ToggleAt(path);
+            return;
+        }
         IPointerClickHandler handler = t.GetComponent<IPointerClickHandler>();
         if (handler != null)
         {
             handler.OnPointerClick(new PointerEventData(EventSystem.current));
-            return;
-        }
-        Toggle tg = t.GetComponent<Toggle>();
-        if (tg != null)
-        {
-            ToggleAt(path);
             return;
         }
         Console.WriteLine("! nothing to click at " + path);
