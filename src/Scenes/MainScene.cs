@@ -82,9 +82,10 @@ public static partial class MainScene
         GameModel gameModel = SceneKit.Node("GameController", root, typeof(GameModel), typeof(GameController)).GetComponent<GameModel>();
         gameModel.cards = BoardLayout.Cards();
 
+        // before the login controller, so the profile is filled before the main menu it opens asks for the coins
+        SceneKit.Node("UserProfileController", root, typeof(UserProfileModel), typeof(UserProfileController));
         SceneKit.Node("LoginController", root, typeof(LoginModel), typeof(LoginController), typeof(RegisterController), typeof(SessionManager),
             typeof(FacebookModel), typeof(FacebookController), typeof(AppleController));
-        SceneKit.Node("UserProfileController", root, typeof(UserProfileModel), typeof(UserProfileController));
 
         GameObject store = SceneKit.Node("StoreManager", root, typeof(IAPListener), typeof(StoreManager), typeof(FullVersionController),
             typeof(BuyScreenController), typeof(CurrencyConverterController), typeof(LeaderboardController));
