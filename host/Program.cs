@@ -40,7 +40,8 @@ public static class Program
             float dt = (float)Math.Min(now - last, 0.1);
             last = now;
             Engine.Tick(dt * speed);
-            while (!quit && clock.Elapsed.TotalSeconds >= waitUntil && commands.TryDequeue(out string line))
+            // one command a frame, as a player's touches come at least a frame apart
+            if (clock.Elapsed.TotalSeconds >= waitUntil && commands.TryDequeue(out string line))
                 Run(line);
             Thread.Sleep(15);
         }
