@@ -99,6 +99,7 @@ public static partial class MainScene
     static void LegacyFacebookLogin()
     {
         FacebookLoginManager fb = facebookLoginManager;
+        fb._FBLoginResponse = new FBLoginResponse(); // a [Serializable] field: Unity's scene always holds an instance
         Transform root = Panel("FacebookLogin", canvas).transform;
         fb.LoginScreen = Panel("LoginScreen", root);
         fb.TermAndConditionToggle = Tgl("TermsAndConditions", fb.LoginScreen.transform, "I accept the terms and conditions", null, true);

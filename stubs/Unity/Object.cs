@@ -326,6 +326,8 @@ namespace UnityEngine
             void Gather(GameObject g) { all.Add(g); foreach (var ch in g.transform.children) Gather(ch.gameObject); }
             Gather(this);
             foreach (var g in all) foreach (var c in g.components.ToArray()) if (c.live) c.Refresh(false);
+            // as Unity: every OnDestroy runs while the object's other components can still be reached
+            foreach (var g in all) foreach (var c in g.components.ToArray()) if (c.awoken) { c.awoken = false; Messages.Send(c, "OnDestroy"); }
             foreach (var g in all) foreach (var c in g.components.ToArray()) c.DestroyNow();
             transform.SetParentRaw(null, false);
             foreach (var g in all) { g.destroyed = true; Engine.gameObjects.Remove(g); Engine.StopCoroutinesOf(g); }
