@@ -183,6 +183,6 @@ public class CharacterSelectionView : MonoBehaviour
 
     private List<string> GetPurchasedAvatarsId()
     {
-        return PlayerPrefs.GetString("AvtarId", "-1, -1").Split(',').ToList();
+        return PlayerPrefs.GetString("AvtarId", "-1, -1").Split(',').Concat(UserProfileModel.instance.purchasedAvatars).ToList();
     }
 }

@@ -39,7 +39,7 @@ public class FullVersionController : MonoBehaviour
     {
         MessageBox mb = Utils.CreateMessageBox(true, "Full Version purchased successfully!", false);
         mb.OnOkClicked += CloseScreen;
-        OnResetMainMenu();
+        OnResetMainMenu?.Invoke();
     }
 
     private void CloseScreen()
