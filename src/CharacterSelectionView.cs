@@ -112,7 +112,7 @@ public class CharacterSelectionView : MonoBehaviour
     void OnClickBuyWithGoldCoin()
     {
         //check if sufficient dolars
-        if(UserProfileModel.instance.goldolars>2){
+        if(UserProfileModel.instance.goldolars>=2){
             BuyComplete(currAvtarId);
             Utils.UpdateGoldDollars(2, false);
         } else{

@@ -133,7 +133,7 @@ public class UserProfileController : MonoBehaviour
     /// <param name="golddollars">Gold dollars of user</param>
     private void UpdateCurrency(string skullybucks, string golddollars)
     {
-        if (userModel.skullybucks >= 1000)
+        if (userModel.skullybucks >= int.Parse(skullybucks))
         {
             userModel.skullybucks -= int.Parse(skullybucks);
             userModel.goldolars += int.Parse(golddollars);

@@ -27,12 +27,16 @@ public class AccountTests : GameTest
     public void Register_NewAccount_ThenLogsInWithIt()
     {
         OpenRegistration();
+        Click("Canvas/Registration/gender/1");
         FillRegistration("newbie", "pw123", "pw123");
         RunUntil(() => Screen == "RegisterSuccess", "registration");
         Click("Canvas/RegisterSuccess/Login");
-        LogIn("newbie", "pw123");
+        LogIn("newbie@example.com", "pw123");
         Click("Canvas/MainMenu/ProfilePic");
         Assert.Equal("Reg Ister", Text("Canvas/MainMenu/ProfileDetails/Details/Username"));
+        // the form's fields reached the server: name, email (it logs in), username, password and the gender toggle's name
+        var user = User(Api("user_login", "username", "newbie", "password", "pw123", "platform_id", 1, "deviceId", "device-A"));
+        Assert.Equal(1, user.GetProperty("gender").GetInt32());
     }
 
     [Fact]

@@ -71,6 +71,8 @@ public abstract class GameTest : IDisposable
             Assert.True(exceptions.Count == 0, "the game threw:\n" + string.Join("\n", exceptions));
     }
 
+    protected void StopServer() => api.Dispose();
+
     protected static void Set(string name, string value) => Environment.SetEnvironmentVariable(name, value);
 
     #region Frames
