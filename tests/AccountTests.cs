@@ -156,7 +156,7 @@ public class AccountTests : GameTest
     {
         NewAccount("player");
         LogIn("player");
-        Run(6f);
+        Run(8f);
         Assert.Null(Message);
         Api("user_login", "username", "player", "password", "secret1", "platform_id", 1, "deviceId", "device-B");
         RunUntil(() => Message != null, "the session check", 8f);

@@ -103,7 +103,7 @@ public abstract class GameTest : IDisposable
             if (t > timeout)
                 Assert.Fail("timed out waiting for " + what + " (screen " + Screen + ", message " + Message + ")");
             Engine.Tick(Step);
-            Thread.Sleep(4);
+            Thread.Sleep(8);
         }
     }
 

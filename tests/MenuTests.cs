@@ -29,7 +29,7 @@ public class MenuTests : GameTest
 
         Api("saveUserData", "user_id", id, "skullybucks", 4000, "golddollars", 5);
         Click(Menu + "Refresh");
-        Run(2f);
+        RunUntil(() => UserProfileModel.instance.skullybucks == 4000, "the refresh");
         Click(Menu + "ProfilePic");
         Assert.Equal("4000", Text(Menu + "ProfileDetails/Details/Skullybucks"));
         Assert.Equal("5", Text(Menu + "ProfileDetails/Details/GoldDollars"));

@@ -49,7 +49,7 @@ public class RuleTests : GameTest
         Assert.True(Shown("Canvas/GameMode/PLAYER_VS_COMPUTER/Lock"));
         Api("UpdateFullVersion", "user_id", id);
         Click("Canvas/GameMode/Back");
-        Run(2f);
+        RunUntil(() => Config.Statics.IsFullVersion, "the refresh");
         Click(Menu + "Play");
         Assert.False(Shown("Canvas/GameMode/PLAYER_VS_COMPUTER/Lock"));
         Click("Canvas/GameMode/PLAYER_VS_COMPUTER");
