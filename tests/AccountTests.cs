@@ -189,9 +189,10 @@ public class AccountTests : GameTest
         RunUntil(() => !Component<FacebookLoginManager>().LoadingScreen.activeSelf && Component<FacebookLoginManager>().FbProfilePic.sprite.name == "ProfilePic", "the picture");
         Assert.Equal("Facebook", PlayerPrefs.GetString("LoggedType"));
 
+        FacebookLoginManager first = Component<FacebookLoginManager>();
         Start();
         FacebookLoginManager restored = Component<FacebookLoginManager>();
-        Assert.Equal("", restored.UserName.text);
+        Assert.NotSame(first, restored);
         RunUntil(() => restored.UserName.text == "Leg Acy" && !restored.LoadingScreen.activeSelf, "the restored profile");
 
         restored.LogoutFacebook();
