@@ -112,7 +112,7 @@ public class CharacterSelectionView : MonoBehaviour
     void OnClickBuyWithGoldCoin()
     {
         //check if sufficient dolars
-        if(UserProfileModel.instance.goldolars>2){
+        if(UserProfileModel.instance.goldolars>=2){
             BuyComplete(currAvtarId);
             Utils.UpdateGoldDollars(2, false);
         } else{
@@ -183,6 +183,6 @@ public class CharacterSelectionView : MonoBehaviour
 
     private List<string> GetPurchasedAvatarsId()
     {
-        return PlayerPrefs.GetString("AvtarId", "-1, -1").Split(',').ToList();
+        return PlayerPrefs.GetString("AvtarId", "-1, -1").Split(',').Concat(UserProfileModel.instance.purchasedAvatars).ToList();
     }
 }
