@@ -98,9 +98,10 @@ public abstract class GameTest : IDisposable
     /// <summary>Runs frames until the condition holds; real time passes too, for the HTTP replies.</summary>
     protected void RunUntil(Func<bool> condition, string what, float timeout = 20f)
     {
+        var real = System.Diagnostics.Stopwatch.StartNew();
         for (float t = 0f; !condition(); t += Step)
         {
-            if (t > timeout)
+            if (t > timeout && real.Elapsed.TotalSeconds > timeout / 2)
                 Assert.Fail("timed out waiting for " + what + " (screen " + Screen + ", message " + Message + ")");
             Engine.Tick(Step);
             Thread.Sleep(8);
