@@ -88,10 +88,10 @@ public class GameController : GameHelper
 
 	void OnLevelWasLoaded(int level)
 	{
-		// Once the scene at build index 2 loads, "Play" is made the active scene, so objects
+		// Once the scene at build index 2 loads, "play" is made the active scene, so objects
 		// created afterwards belong to it.
 		if (level == 2)
-			SceneManager.SetActiveScene(SceneManager.GetSceneByName("Play"));
+			SceneManager.SetActiveScene(SceneManager.GetSceneByName("play"));
 	}
 
 
