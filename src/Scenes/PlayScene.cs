@@ -264,7 +264,7 @@ public static partial class PlayScene
     // hears each die arrive. Dice lie on their board spots (index = die id - 1) and fall from above.
     static void BuildDice(Transform root)
     {
-        GameObject holder = SceneKit.Node("Dice", root, typeof(DiceModel), typeof(DiceController), typeof(SyncDice));
+        GameObject holder = SceneKit.Node("Dice", root, typeof(DiceModel), typeof(DiceController), typeof(SyncDice), typeof(OfflineRollDice));
         DiceModel model = holder.GetComponent<DiceModel>();
         model._startPosition = new List<Transform>();
         for (int id = 1; id <= 2; id++)
