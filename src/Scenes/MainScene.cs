@@ -3,6 +3,7 @@ using Config;
 using Photon.Pun;
 using TMPro;
 using UnityEngine;
+using static SceneKit;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -37,13 +38,6 @@ public static partial class MainScene
 
         manager.SetActive(true);
         ui.SetActive(true);
-    }
-
-    static GameObject Root(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go;
     }
 
     #region Controllers
@@ -161,41 +155,6 @@ public static partial class MainScene
         return go;
     }
 
-    static GameObject Panel(string name, Transform parent, params System.Type[] components)
-    {
-        GameObject go = SceneKit.Node(name, parent, typeof(RectTransform));
-        foreach (System.Type t in components)
-            go.AddComponent(t);
-        return go;
-    }
-
-    static Text Label(string name, Transform parent, string text)
-    {
-        Text t = SceneKit.Node(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-        t.text = text;
-        return t;
-    }
-
-    static TextMeshProUGUI Tmp(string name, Transform parent, string text)
-    {
-        TextMeshProUGUI t = SceneKit.Node(name, parent, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        t.text = text;
-        return t;
-    }
-
-    static Button Btn(string name, Transform parent, string caption, UnityAction onClick = null, params System.Type[] components)
-    {
-        GameObject go = SceneKit.Node(name, parent, typeof(RectTransform), typeof(Image), typeof(Button));
-        foreach (System.Type t in components)
-            go.AddComponent(t);
-        if (caption != null)
-            Label("Text", go.transform, caption);
-        Button b = go.GetComponent<Button>();
-        if (onClick != null)
-            b.onClick.AddListener(onClick);
-        return b;
-    }
-
     // A button that goes to a screen, closes a popup, logs out or leaves the room (BackButtonView).
     static BackButtonView Nav(string name, Transform parent, string caption, string screenName, ButtonType type = ButtonType.NORMAL)
     {
@@ -218,20 +177,6 @@ public static partial class MainScene
     static InputField Input(string name, Transform parent)
     {
         return SceneKit.Node(name, parent, typeof(RectTransform), typeof(Image), typeof(InputField)).GetComponent<InputField>();
-    }
-
-    static Image Img(string name, Transform parent)
-    {
-        Image image = SceneKit.Node(name, parent, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        image.sprite = Blank(name);
-        return image;
-    }
-
-    static Sprite Blank(string name)
-    {
-        Sprite s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        s.name = name;
-        return s;
     }
 
     #endregion

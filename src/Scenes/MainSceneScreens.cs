@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Config;
 using UnityEngine;
+using static SceneKit;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 

@@ -4,6 +4,7 @@ using Config;
 using LorvoNex;
 using Photon.Pun;
 using UnityEngine;
+using static SceneKit;
 using Player = LorvoNex.Player;
 
 // The scene "Play", built in code in its plainest working form: the board and its tiles (BoardLayout),
@@ -76,15 +77,15 @@ public static partial class PlayScene
         boardData.jailZone = Tile("JailZone", root, TileType.JAIL_ZONE, start + new Vector3(-4 * BoardLayout.TileSpacing, 0, 0)).gameObject;
         boardData.skullPillarsForBaseBuy = new List<GameObject>();
         foreach (PlayerColor color in Statics.GetColorsList())
-            boardData.skullPillarsForBaseBuy.Add(Inactive(SceneKit.Node("SkullPillar_" + color, root)));
+            boardData.skullPillarsForBaseBuy.Add(Hidden(SceneKit.Node("SkullPillar_" + color, root)));
         boardData.silverTexture = DeckFaces("Silver");
         boardData.goldTexture = DeckFaces("Gold");
 
         ShuffleCards decks = SceneKit.Node("Decks", root, typeof(ShuffleCards), typeof(DeckManager)).GetComponent<ShuffleCards>();
         SceneKit.Node("SilverDeck", decks.transform).transform.position = new Vector3(-1, 0.2f, 0);
         SceneKit.Node("GoldDeck", decks.transform).transform.position = new Vector3(1, 0.2f, 0);
-        decks.silverCard = Inactive(SceneKit.Node("SilverCard", decks.transform));
-        decks.goldCard = Inactive(SceneKit.Node("GoldCard", decks.transform));
+        decks.silverCard = Hidden(SceneKit.Node("SilverCard", decks.transform));
+        decks.goldCard = Hidden(SceneKit.Node("GoldCard", decks.transform));
 
         BuildCameras(root, start);
         BuildSkull(root);
@@ -239,8 +240,8 @@ public static partial class PlayScene
                 new PlayerLevelObjects { level = Level.BASERUNNER, obj = Piece("Baserunner", player, start) },
                 new PlayerLevelObjects { level = Level.KILLER, obj = Piece("Killer", player, base12) }
             };
-            player.avtarPlayer = Inactive(Piece("Avatar", player, base12));
-            player.keeperParticle = Inactive(SceneKit.Node("KeeperParticle", go.transform, typeof(ParticleSystem)));
+            player.avtarPlayer = Hidden(Piece("Avatar", player, base12));
+            player.keeperParticle = Hidden(SceneKit.Node("KeeperParticle", go.transform, typeof(ParticleSystem)));
             player.turnSkullObj = skullWidgets[(int)color - 1];
             boardData.players.Add(player);
         }
@@ -253,7 +254,7 @@ public static partial class PlayScene
         piece.GetComponent<PlayerObj>().myPlayer = player;
         SceneKit.Node("CameraPoint", piece.transform).transform.localPosition = new Vector3(0, 0.3f, -0.4f);
         SceneKit.Node("Face", piece.transform);
-        return Inactive(piece);
+        return Hidden(piece);
     }
 
     #endregion
@@ -299,27 +300,4 @@ public static partial class PlayScene
 
     #endregion
 
-    #region Helpers
-
-    static GameObject Root(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go;
-    }
-
-    static GameObject Inactive(GameObject go)
-    {
-        go.SetActive(false);
-        return go;
-    }
-
-    static Sprite Blank(string name)
-    {
-        Sprite s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        s.name = name;
-        return s;
-    }
-
-    #endregion
 }

@@ -4,6 +4,7 @@ using Config;
 using LorvoNex;
 using TMPro;
 using UnityEngine;
+using static SceneKit;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -244,54 +245,6 @@ public static partial class PlayScene
     }
 
     #region UI helpers
-
-    static GameObject Panel(string name, Transform parent, params Type[] components)
-    {
-        GameObject go = SceneKit.Node(name, parent, typeof(RectTransform));
-        foreach (Type t in components)
-            go.AddComponent(t);
-        return go;
-    }
-
-    static GameObject Hidden(GameObject go)
-    {
-        go.SetActive(false);
-        return go;
-    }
-
-    static Text Label(string name, Transform parent, string text)
-    {
-        Text t = SceneKit.Node(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-        t.text = text;
-        return t;
-    }
-
-    static TextMeshProUGUI Tmp(string name, Transform parent, string text)
-    {
-        TextMeshProUGUI t = SceneKit.Node(name, parent, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        t.text = text;
-        return t;
-    }
-
-    static Image Img(string name, Transform parent)
-    {
-        Image image = SceneKit.Node(name, parent, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        image.sprite = Blank(name);
-        return image;
-    }
-
-    static Button Btn(string name, Transform parent, string caption, UnityAction onClick = null, params Type[] components)
-    {
-        GameObject go = SceneKit.Node(name, parent, typeof(RectTransform), typeof(Image), typeof(Button));
-        foreach (Type t in components)
-            go.AddComponent(t);
-        if (caption != null)
-            Label("Text", go.transform, caption);
-        Button b = go.GetComponent<Button>();
-        if (onClick != null)
-            b.onClick.AddListener(onClick);
-        return b;
-    }
 
     // A [SerializeField] private field, as the Inspector sets it.
     static void Set(Component c, string field, object value)

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 // Small generic helper for the scene builders: what the Unity editor did when a scene object was made.
@@ -60,4 +61,70 @@ public static class SceneKit
         Component existing = go.GetComponent(type);
         return existing != null ? existing : go.AddComponent(type);
     }
+
+    #region UI parts shared by the scene builders
+
+    public static GameObject Root(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    public static GameObject Hidden(GameObject go)
+    {
+        go.SetActive(false);
+        return go;
+    }
+
+    public static GameObject Panel(string name, Transform parent, params Type[] components)
+    {
+        GameObject go = Node(name, parent, typeof(RectTransform));
+        foreach (Type t in components)
+            go.AddComponent(t);
+        return go;
+    }
+
+    public static Text Label(string name, Transform parent, string text)
+    {
+        Text t = Node(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    public static TextMeshProUGUI Tmp(string name, Transform parent, string text)
+    {
+        TextMeshProUGUI t = Node(name, parent, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        t.text = text;
+        return t;
+    }
+
+    public static Image Img(string name, Transform parent)
+    {
+        Image image = Node(name, parent, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        image.sprite = Blank(name);
+        return image;
+    }
+
+    public static Button Btn(string name, Transform parent, string caption, UnityAction onClick = null, params Type[] components)
+    {
+        GameObject go = Node(name, parent, typeof(RectTransform), typeof(Image), typeof(Button));
+        foreach (Type t in components)
+            go.AddComponent(t);
+        if (caption != null)
+            Label("Text", go.transform, caption);
+        Button b = go.GetComponent<Button>();
+        if (onClick != null)
+            b.onClick.AddListener(onClick);
+        return b;
+    }
+
+    public static Sprite Blank(string name)
+    {
+        Sprite s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        s.name = name;
+        return s;
+    }
+
+    #endregion
 }
