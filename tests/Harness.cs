@@ -231,5 +231,23 @@ public abstract class GameTest : IDisposable
         return id;
     }
 
+    /// <summary>From the main menu, buys the full version in the store with the store stand-in made to answer
+    /// paid for this purchase only (the platform must be a store one, e.g. GAME_PLATFORM=Android).</summary>
+    protected void BuyFullVersion()
+    {
+        StandInStore.AnswerPaid = true;
+        try
+        {
+            Click("Canvas/MainMenu/Store");
+            Click("Canvas/Buy/FullVersion");
+            RunUntil(() => Message != null, "the purchase");
+            Assert.Equal("Full Version purchased successfully!", Message);
+            Ok();
+            // the menu's refresh brings the server's record of the purchase
+            RunUntil(() => Config.Statics.IsFullVersion, "the full version");
+        }
+        finally { StandInStore.AnswerPaid = false; }
+    }
+
     #endregion
 }
