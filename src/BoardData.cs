@@ -118,7 +118,7 @@ public class BoardData : MonoBehaviour {
     get {
       if (Mode == Config.GameMode.COMPUTER_VS_COMPUTER)
         return true;
-      if (Mode == Config.GameMode.PLAYER_VS_COMPUTER) {
+      if (Mode == Config.GameMode.PLAYER_VS_COMPUTER || Mode == Config.GameMode.VS_COMPUTER) {
         if (!IsMyUserTurn)
           return true;
       }

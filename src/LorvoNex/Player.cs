@@ -625,7 +625,7 @@ namespace LorvoNex
             {
                 return;
             }
-            if (mode == GameMode.COMPUTER_VS_COMPUTER || (mode == GameMode.PLAYER_VS_COMPUTER && !isMyPlayer))
+            if (mode == GameMode.COMPUTER_VS_COMPUTER || ((mode == GameMode.PLAYER_VS_COMPUTER || mode == GameMode.VS_COMPUTER) && !isMyPlayer))
             {
                 isAIPlayer = true;
                 turnSkullObj.AI_Indicator.transform.localScale = Vector3.one;
