@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using Config;
+using UnityEngine;
+using Xunit;
+using Player = LorvoNex.Player;
+
+// An offline game as a person starts it from the menu (mode, players, colour), then played through the
+// "Play" scene's views; the computer players move by themselves.
+public abstract class OfflineGame : GameTest
+{
+    protected const string Ui = "PlayCanvas/";
+    protected const string RollButton = Ui + "RollDiceView/RollDicePanel/RollDice";
+
+    protected static BoardData Board => BoardData.instance;
+    protected static Player Seat(PlayerColor color) => Board.players.Find(p => p.playerColor == color);
+    protected static Player Me => Seat(GameModel.instance.myPlayerColor);
+    protected static bool MyRoll => Board != null && Board.IsMyUserTurn && Shown(RollButton) && Find(RollButton).GetComponent<UnityEngine.UI.Button>().interactable;
+
+    protected int NewGame(GameMode mode, int players, PlayerColor colour, int skullybucks = 0)
+    {
+        int id = NewAccount("player", skullybucks);
+        if (mode != GameMode.VS_COMPUTER)
+            Api("UpdateFullVersion", "user_id", id);
+        LogIn("player");
+        Click("Canvas/MainMenu/Play");
+        RunUntil(() => Shown("Canvas/GameMode/" + mode), "the game modes");
+        Click("Canvas/GameMode/" + mode);
+        RunUntil(() => Shown("Canvas/PlayerSelection/Next"), "the players screen");
+        Click("Canvas/PlayerSelection/Players/" + players);
+        Click("Canvas/PlayerSelection/Next");
+        RunUntil(() => Shown("Canvas/ColorSelection/Join/Button"), "the colours");
+        Click("Canvas/ColorSelection/Colors/" + colour);
+        Click("Canvas/ColorSelection/Join/Button");
+        return id;
+    }
+
+    /// <summary>Runs frames (simulated time only, nothing waits on a server) until the condition holds.</summary>
+    protected void Play(Func<bool> condition, string what, float timeout = 120f)
+    {
+        for (float t = 0f; !condition(); t += Step)
+        {
+            if (t > timeout)
+                Assert.Fail("timed out waiting for " + what + " (turn " + (Board != null ? Board.CurrentPlayerTurn : 0) + ")");
+            Engine.Tick(Step);
+        }
+    }
+
+    protected void Wait(float seconds)
+    {
+        float end = Time.time + seconds;
+        Play(() => Time.time >= end, seconds + " s", seconds + 1f);
+    }
+
+    /// <summary>Waits for the person's roll after the opening roll, rolling there when asked (the computer players play meanwhile).</summary>
+    protected void UntilMyTurn(float timeout = 300f)
+    {
+        Play(() => Board != null && MyRoll && (!Board.isFirstTurnBattle || OpeningRoll()), "the person's turn", timeout);
+    }
+
+    bool OpeningRoll()
+    {
+        Click(RollButton);
+        return false;
+    }
+
+    protected const string SilverDeck = Ui + "SelectCardView/SelectCardPanel/SilverDeck";
+    protected const string Dice = Ui + "SelectDiceView/SelectDicePanel/Dice";
+
+    /// <summary>
+    /// The person's turns until a die shows a wanted value: before that die is chosen the piece is placed
+    /// by <paramref name="place"/> (given the value); a turn without one moves the piece from position 2
+    /// by a die other than 6. Returns the value chosen.
+    /// </summary>
+    protected int RollFor(Func<int, bool> wanted, Action<int> place, int turns = 12)
+    {
+        for (int turn = 0; turn < turns; turn++)
+        {
+            UntilMyTurn();
+            Click(RollButton);
+            Play(() => Shown(Dice + "1"), "the choice of a die");
+            int die = wanted(Die(1)) ? 1 : wanted(Die(2)) ? 2 : 0;
+            if (die > 0)
+            {
+                int value = Die(die);
+                place(value);
+                Click(Dice + die);
+                return value;
+            }
+            Place(Me, 2);
+            Click(Dice + (Die(1) == 6 ? 2 : 1));
+            Play(() => !Board.IsMyUserTurn || Shown(SilverDeck), "the end of the turn");
+            if (Board.IsMyUserTurn)
+                Click(SilverDeck);
+            Play(() => !Board.IsMyUserTurn, "the end of the turn");
+        }
+        Assert.Fail("no wanted die in " + turns + " turns");
+        return 0;
+    }
+
+    /// <summary>A status message shown on the screen.</summary>
+    protected static bool Status(string message) =>
+        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.gameObject.activeInHierarchy && t.text == message);
+
+    /// <summary>Rolls and, where the choice of a die is offered, takes the first one; returns the value moved.</summary>
+    protected int RollAndChoose(int die = 1)
+    {
+        Click(RollButton);
+        Play(() => Shown(Ui + "SelectDiceView/SelectDicePanel/Dice" + die), "the choice of a die");
+        int value = Die(die);
+        Click(Ui + "SelectDiceView/SelectDicePanel/Dice" + die);
+        return value;
+    }
+
+    /// <summary>The face up of a die at rest, as the game reads it.</summary>
+    protected static int Die(int die) => DiceController.ReadDiceValue(DiceController.instance.diceList[die - 1].transform.localEulerAngles);
+
+    /// <summary>Places a piece as a saved game restores it (ReconnectController: index, then the piece on its tile).</summary>
+    protected static void Place(Player p, int position, Level level = Level.BASERUNNER)
+    {
+        if (level == Level.KILLER && p.level != Level.KILLER)
+            p.TransformPlayerToKiller(p.myTurnId, false);
+        p.currentTileIndex = position - 1;
+        p.SetPlayerOnReconnect();
+    }
+
+    protected static BoardTile Tile(int position) => Board.tiles[position - 1].GetComponent<BoardTile>();
+}
