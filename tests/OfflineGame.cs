@@ -15,7 +15,9 @@ public abstract class OfflineGame : GameTest
     protected static BoardData Board => BoardData.instance;
     protected static Player Seat(PlayerColor color) => Board.players.Find(p => p.playerColor == color);
     protected static Player Me => Seat(GameModel.instance.myPlayerColor);
-    protected static bool MyRoll => Board != null && Board.IsMyUserTurn && Shown(RollButton) && Find(RollButton).GetComponent<UnityEngine.UI.Button>().interactable;
+    protected static bool MyRoll => Board != null && Board.IsMyUserTurn && Clickable(RollButton);
+
+    protected string waiting;
 
     protected int NewGame(GameMode mode, int players, PlayerColor colour, int skullybucks = 0)
     {
@@ -32,6 +34,9 @@ public abstract class OfflineGame : GameTest
         RunUntil(() => Shown("Canvas/ColorSelection/Join/Button"), "the colours");
         Click("Canvas/ColorSelection/Colors/" + colour);
         Click("Canvas/ColorSelection/Join/Button");
+        RunUntil(() => Shown("Canvas/WaitingScreen/SearchText"), "the waiting screen");
+        waiting = Text("Canvas/WaitingScreen/SearchText");
+        Play(() => Board != null && Board.players.Any(p => p.isActive), "the board");
         return id;
     }
 
@@ -65,6 +70,7 @@ public abstract class OfflineGame : GameTest
     }
 
     protected const string SilverDeck = Ui + "SelectCardView/SelectCardPanel/SilverDeck";
+    protected const string Hold = Ui + "HoldGOJCardView/HoldCardPanel/Hold";
     protected const string Dice = Ui + "SelectDiceView/SelectDicePanel/Dice";
 
     /// <summary>
@@ -89,14 +95,19 @@ public abstract class OfflineGame : GameTest
             }
             Place(Me, 2);
             Click(Dice + (Die(1) == 6 ? 2 : 1));
-            Play(() => !Board.IsMyUserTurn || Shown(SilverDeck), "the end of the turn");
-            if (Board.IsMyUserTurn)
-                Click(SilverDeck);
-            Play(() => !Board.IsMyUserTurn, "the end of the turn");
+            for (string shown = null; Board.IsMyUserTurn; shown = null)
+            {
+                Play(() => !Board.IsMyUserTurn || (shown = new[] { SilverDeck, Hold }.FirstOrDefault(Clickable)) != null, "the end of the turn");
+                if (shown != null)
+                    Click(shown);
+            }
         }
         Assert.Fail("no wanted die in " + turns + " turns");
         return 0;
     }
+
+    protected static bool Clickable(string path) => Shown(path) && Find(path).GetComponent<UnityEngine.UI.Selectable>().interactable
+        && (Find(path).parent.GetComponent<CanvasGroup>() == null || Find(path).parent.GetComponent<CanvasGroup>().interactable);
 
     /// <summary>A status message shown on the screen.</summary>
     protected static bool Status(string message) =>

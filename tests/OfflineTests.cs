@@ -10,8 +10,7 @@ public class OfflineTests : OfflineGame
     public void Setup_ComputerPlayersFillTheRoom_OpeningRoll_MyDieMovesThePiece()
     {
         NewGame(GameMode.VS_COMPUTER, 3, PlayerColor.GREEN);
-        RunUntil(() => Shown("Canvas/WaitingScreen/SearchText"), "the waiting screen");
-        Assert.Equal("Waiting for players : 3/3", Text("Canvas/WaitingScreen/SearchText"));
+        Assert.Equal("Waiting for players : 3/3", waiting);
         Play(() => Board != null && Board.players.Count(p => p.isActive) == 3, "the board");
         Assert.True(Seat(PlayerColor.RED).isAIPlayer && Seat(PlayerColor.ORANGE).isAIPlayer && !Me.isAIPlayer);
         Assert.False(Seat(PlayerColor.BLUE).isActive);
@@ -24,5 +23,96 @@ public class OfflineTests : OfflineGame
         Assert.True(Me.turnSkullObj.Clock.fillAmount > 0f);
         int value = RollFor(v => v < 5, v => Place(Me, 2));
         Play(() => Me.currentTileIndex == 1 + value && !Board.IsMyUserTurn, "the move of " + value);
+    }
+
+    [Fact]
+    public void Dice_FiveGoesToTheNextBase_SixDrawsACardThatIsPlayed_TooFarIsNotValid()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        RollFor(v => v == 5, v => Place(Me, 2));
+        Play(() => !Board.IsMyUserTurn, "the move");
+        Assert.Equal(9, Me.currentTileIndex + 1);
+        RollFor(v => v == 6, v =>
+        {
+            Place(Me, 2);
+            Board.SetDecks("6,6~2,2");
+            BoardController.OnCreateDeck();
+        });
+        Play(() => Shown(SilverDeck), "the decks");
+        Click(Ui + "SelectCardView/SelectCardPanel/GoldDeck");
+        Play(() => Status("MOVE 1 BASE"), "the card");
+        Play(() => !Board.IsMyUserTurn, "the card's move");
+        Assert.Equal(9, Me.currentTileIndex + 1);
+        int value = RollFor(v => v > 1 && v < 5, v => Place(Me, 92 - v));
+        Play(() => Status("Not a valid move..."), "the message");
+        Play(() => !Board.IsMyUserTurn, "the turn to pass");
+        Assert.Equal(92 - value, Me.currentTileIndex + 1);
+    }
+
+    [Fact]
+    public void Tiles_Collect_BuyBaseCancelAndBuy_Base12MakesKiller_KillerExemptFromJailZone()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        RollFor(v => v < 5, v => Place(Me, 14 - v));
+        int bucks = Me.melsavoBucks;
+        Play(() => !Board.IsMyUserTurn, "the collection");
+        Assert.Equal(bucks + 100, Me.melsavoBucks);
+
+        const string buy = Ui + "BuyBaseView/BuyBasePanel/";
+        RollFor(v => v < 5, v => Place(Me, 49 - v));
+        Play(() => Shown(buy + "Cancel"), "the base offer");
+        bucks = Me.melsavoBucks;
+        Click(buy + "Cancel");
+        Play(() => !Board.IsMyUserTurn, "the end of the turn");
+        Assert.Equal(bucks, Me.melsavoBucks);
+        Assert.Equal(49, Me.currentTileIndex + 1);
+
+        RollFor(v => v < 5, v => Place(Me, 49 - v));
+        Play(() => Shown(buy + "Buy"), "the base offer");
+        Click(buy + "Buy");
+        Play(() => !Board.IsMyUserTurn, "the purchase");
+        Assert.Equal(bucks - Statics.basePrice, Me.melsavoBucks);
+        Assert.Equal(57, Me.currentTileIndex + 1);
+
+        RollFor(v => v < 5, v => Place(Me, 91 - v));
+        Play(() => !Board.IsMyUserTurn, "base 12");
+        Assert.Equal(Level.KILLER, Me.level);
+
+        RollFor(v => v < 5, v => Place(Me, 170 - v, Level.KILLER));
+        Play(() => !Board.IsMyUserTurn, "the jail zone space");
+        Assert.False(Me.inJailZone);
+        Assert.Equal(170, Me.currentTileIndex + 1);
+    }
+
+    [Fact]
+    public void Attack_FeePaidToTheAttacker_BothMoveToBases()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        var enemy = Seat(PlayerColor.GREEN);
+        RollFor(v => v < 4, v => { Place(enemy, 20); Place(Me, 20 - v); });
+        int mine = Me.melsavoBucks, theirs = enemy.melsavoBucks;
+        Play(() => !Board.IsMyUserTurn, "the attack");
+        Assert.Equal(mine + Statics.atackFee, Me.melsavoBucks);
+        Assert.Equal(theirs - Statics.atackFee, enemy.melsavoBucks);
+        Assert.Equal(17, enemy.currentTileIndex + 1);
+        Assert.Equal(25, Me.currentTileIndex + 1);
+    }
+
+    [Fact]
+    public void Win_KillerEliminatesABaserunner_ThenReachesBase1_RewardCredited()
+    {
+        int id = NewGame(GameMode.VS_COMPUTER, 3, PlayerColor.RED);
+        var enemy = Seat(PlayerColor.GREEN);
+        RollFor(v => v < 5, v => { Place(enemy, 20); Place(Me, 162 - v, Level.KILLER); });
+        Play(() => !enemy.isActive, "the elimination");
+        Play(() => !Board.IsMyUserTurn, "the end of the turn");
+        Assert.Equal(2, Board.ActivePlayersCount());
+        RollFor(v => v < 5, v => Place(Me, 181 - v, Level.KILLER));
+        Play(() => Shown(Ui + "WinScreen/Home"), "the win screen");
+        Assert.Equal("Base 1 reached by skuller", Text(Ui + "WinScreen/Message"));
+        Assert.Equal("50", Text(Ui + "WinScreen/BucksWon/Amount"));
+        RunUntil(() => Details(id).GetProperty("skullybucks").GetInt32() == 50, "the reward on the server");
+        Click(Ui + "WinScreen/Home");
+        RunUntil(() => Screen == "MainMenu", "the main menu");
     }
 }
