@@ -41,6 +41,9 @@ public class PlayerTurnTimer : MonoBehaviourPunCallbacks
     {
         if (!isRunning)
             return;
+        // The pause screen (offline) stops game time; the clock stops with it.
+        if (UnityEngine.Time.timeScale == 0f)
+            startTime += UnityEngine.Time.unscaledDeltaTime;
 
         float timeRemaining = turnTime - (float)(PhotonNetwork.Time - startTime);
         if (timeRemaining > 0)

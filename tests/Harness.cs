@@ -77,13 +77,15 @@ public abstract class GameTest : IDisposable
 
     #region Frames
 
-    /// <summary>Starts the game (again): what a fresh process would have, with the prefs folder kept.</summary>
+    /// <summary>Starts the game (again): what a fresh process would have (the random seed too), with the prefs folder kept.</summary>
     protected void Start()
     {
         Engine.Reset();
         Config.Statics.IsFullVersion = false;
         SessionManager.isSessionOn = false;
         ScreenController.currentScreen = null;
+        if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SEED"), out int seed))
+            UnityEngine.Random.InitState(seed);
         GameScenes.Register();
         SceneManager.LoadScene("Main");
         Frames(3);

@@ -21,10 +21,11 @@ public abstract class OfflineGame : GameTest
 
     protected int NewGame(GameMode mode, int players, PlayerColor colour, int skullybucks = 0)
     {
-        int id = NewAccount("player", skullybucks);
+        string name = "player" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        int id = NewAccount(name, skullybucks);
         if (mode != GameMode.VS_COMPUTER)
             Api("UpdateFullVersion", "user_id", id);
-        LogIn("player");
+        LogIn(name);
         Click("Canvas/MainMenu/Play");
         RunUntil(() => Shown("Canvas/GameMode/" + mode), "the game modes");
         Click("Canvas/GameMode/" + mode);
@@ -78,7 +79,7 @@ public abstract class OfflineGame : GameTest
     /// by <paramref name="place"/> (given the value); a turn without one moves the piece from position 2
     /// by a die other than 6. Returns the value chosen.
     /// </summary>
-    protected int RollFor(Func<int, bool> wanted, Action<int> place, int turns = 12)
+    protected int RollFor(Func<int, bool> wanted, Action<int> place, int turns = 30)
     {
         for (int turn = 0; turn < turns; turn++)
         {
@@ -125,6 +126,14 @@ public abstract class OfflineGame : GameTest
 
     /// <summary>The face up of a die at rest, as the game reads it.</summary>
     protected static int Die(int die) => DiceController.ReadDiceValue(DiceController.instance.diceList[die - 1].transform.localEulerAngles);
+
+    /// <summary>Places the person's piece with the others out of its way (on position 63).</summary>
+    protected static void Alone(int position)
+    {
+        foreach (Player p in Board.players.Where(p => p.isActive && p != Me))
+            Place(p, 63);
+        Place(Me, position);
+    }
 
     /// <summary>Places a piece as a saved game restores it (ReconnectController: index, then the piece on its tile).</summary>
     protected static void Place(Player p, int position, Level level = Level.BASERUNNER)

@@ -29,12 +29,12 @@ public class OfflineTests : OfflineGame
     public void Dice_FiveGoesToTheNextBase_SixDrawsACardThatIsPlayed_TooFarIsNotValid()
     {
         NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
-        RollFor(v => v == 5, v => Place(Me, 2));
+        RollFor(v => v == 5, v => Alone(2));
         Play(() => !Board.IsMyUserTurn, "the move");
         Assert.Equal(9, Me.currentTileIndex + 1);
         RollFor(v => v == 6, v =>
         {
-            Place(Me, 2);
+            Alone(2);
             Board.SetDecks("6,6~2,2");
             BoardController.OnCreateDeck();
         });

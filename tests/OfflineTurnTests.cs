@@ -1,0 +1,65 @@
+using System.Linq;
+using Config;
+using UnityEngine;
+using Xunit;
+
+// The opening roll's tie, the turn clock and its time-out, pause and exit, and a game with a character.
+public class OfflineTurnTests : OfflineGame
+{
+    [Fact]
+    public void OpeningRoll_TieIsRolledAgainByTheTiedPlayers()
+    {
+        Set("GAME_SEED", "11");
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        bool tie = false;
+        Play(() => { tie |= Text(Ui + "DebugText") == "Tie between players : 1,2,"; return !Board.isFirstTurnBattle || (MyRoll && ClickRoll()); }, "the opening roll");
+        Assert.True(tie);
+        var first = Board.players.Where(p => p.isActive).OrderByDescending(p => p.diceValue).ToList();
+        Assert.True(first[0].diceValue > first[1].diceValue);
+        Assert.Equal(first[0].myTurnId, Board.CurrentPlayerTurn);
+    }
+
+    bool ClickRoll()
+    {
+        Click(RollButton);
+        return false;
+    }
+
+    [Fact]
+    public void TurnLeftToTimeOut_ThePersonIsOutAndLoses()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        UntilMyTurn();
+        float clock = Me.turnSkullObj.Clock.fillAmount;
+        Wait(5f);
+        Assert.True(Me.turnSkullObj.Clock.fillAmount > clock);
+        Play(() => Shown(Ui + "LoseScreen/Home"), "the lose screen", 60f);
+        Assert.False(Me.isActive);
+        Click(Ui + "LoseScreen/Home");
+        RunUntil(() => Screen == "MainMenu", "the main menu");
+    }
+
+    [Fact]
+    public void PauseAndResume_ThenExitFromTheConfirmBox()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        UntilMyTurn();
+        Click(Ui + "Pause/PauseButton");
+        Assert.True(Shown(Ui + "GamePlayPopups/PauseScreen/Resume"));
+        float clock = Me.turnSkullObj.Clock.fillAmount;
+        Frames(100);
+        Assert.Equal(clock, Me.turnSkullObj.Clock.fillAmount);
+        Click(Ui + "GamePlayPopups/PauseScreen/Resume");
+        Assert.False(Shown(Ui + "GamePlayPopups/PauseScreen"));
+        Assert.Equal(1f, Time.timeScale);
+
+        Click(Ui + "Pause/PauseButton");
+        Click(Ui + "GamePlayPopups/PauseScreen/Exit");
+        Assert.Equal("Do you want to exit current game?", Message);
+        Ok();
+        Play(() => Shown(Ui + "LoseScreen/Home"), "the lose screen");
+        Assert.Equal("Player Left Room In Between", Text(Ui + "LoseScreen/Message"));
+        Click(Ui + "LoseScreen/Home");
+        RunUntil(() => Screen == "MainMenu", "the main menu");
+    }
+}
