@@ -19,13 +19,14 @@ public abstract class OfflineGame : GameTest
 
     protected string waiting;
 
-    protected int NewGame(GameMode mode, int players, PlayerColor colour, int skullybucks = 0)
+    protected int NewGame(GameMode mode, int players, PlayerColor colour, int gold = 0, Action<int> menu = null)
     {
         string name = "player" + Guid.NewGuid().ToString("N").Substring(0, 6);
-        int id = NewAccount(name, skullybucks);
+        int id = NewAccount(name, 0, gold);
         if (mode != GameMode.VS_COMPUTER)
             Api("UpdateFullVersion", "user_id", id);
         LogIn(name);
+        menu?.Invoke(id);
         Click("Canvas/MainMenu/Play");
         RunUntil(() => Shown("Canvas/GameMode/" + mode), "the game modes");
         Click("Canvas/GameMode/" + mode);

@@ -62,4 +62,26 @@ public class OfflineTurnTests : OfflineGame
         Click(Ui + "LoseScreen/Home");
         RunUntil(() => Screen == "MainMenu", "the main menu");
     }
+
+    [Fact]
+    public void PlayersVsComputer_WithABoughtCharacter_ComputerPlayersMoveByThemselves()
+    {
+        NewGame(GameMode.PLAYER_VS_COMPUTER, 4, PlayerColor.BLUE, 2, id =>
+        {
+            Click("Canvas/MainMenu/Characters");
+            Click("Canvas/CharacterSelection/Avatars/Avatar_2");
+            Click("Canvas/CharacterSelection/BuyButtons/BuyWithGold");
+            RunUntil(() => Details(id).GetProperty("purchasedAvatars").GetString() == "2", "the avatar bought");
+            Run(1f);
+            Click("Canvas/CharacterSelection/Use");
+            RunUntil(() => Details(id).GetProperty("currentAvatar").GetInt32() == 2, "the avatar in use");
+        });
+        Assert.Equal("Waiting for players : 4/4", waiting);
+        Assert.True(Me.avtarPlayer.activeSelf);
+        Assert.Equal(3, Board.players.Count(p => p.isActive && p.isAIPlayer));
+        UntilMyTurn();
+        Assert.True(Board.players.Where(p => p.isAIPlayer).All(p => p.diceValue > 0));
+        RollFor(v => v < 5, v => Alone(2));
+        Play(() => Board.IsMyUserTurn && Board.players.Where(p => p.isAIPlayer).All(p => p.currentTileIndex != 62), "the computer players' turns");
+    }
 }
