@@ -115,4 +115,25 @@ public class OfflineTests : OfflineGame
         Click(Ui + "WinScreen/Home");
         RunUntil(() => Screen == "MainMenu", "the main menu");
     }
+
+    [Fact]
+    public void Rules_NextAndLastBase_ValidMoves_ReverseTiles_GameOver()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        UntilMyTurn();
+        var rules = Me.GetComponentInParent<PlayerController>();
+        Assert.Equal(7, Board.GetNextBase(1, Level.BASERUNNER));         // position 2: base 2 at 9
+        Assert.Equal(15, Board.GetNextBase(1, Level.BASERUNNER, 2, true));
+        Assert.Equal(2, Board.GetLastBase(88, Level.BASERUNNER));           // base 12 at 91
+        Assert.Equal(181, Board.GetLastBaseIndex(Level.KILLER));
+        Assert.True(rules.IsValidMove(88, Level.BASERUNNER, 2));
+        Assert.False(rules.IsValidMove(88, Level.BASERUNNER, 3));
+        Assert.True(rules.IsValidMove(176, Level.KILLER, 4));
+        Assert.False(rules.IsValidMove(176, Level.KILLER, 5));
+        Assert.Equal(169, Board.GetTileIndexForReverseDirection(11));      // position 12 is also 170
+        Place(Seat(PlayerColor.GREEN), 17);
+        Assert.Equal(25, Board.GetNextUnoccupiedBaseIndex(10, Level.BASERUNNER));
+        Assert.Equal(9, Board.GetPreviousUnoccupiedBaseIndex(20));
+        Assert.False(Board.IsGameOver());
+    }
 }
