@@ -136,4 +136,37 @@ public class OfflineTests : OfflineGame
         Assert.Equal(9, Board.GetPreviousUnoccupiedBaseIndex(20));
         Assert.False(Board.IsGameOver());
     }
+
+    [Fact]
+    public void Reroll_OfferedWhenADieRestsOnAnEdge()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        UntilMyTurn();
+        DiceSwipeControl.DiceRollCompleted tilt = null;
+        tilt = () =>
+        {
+            DiceSwipeControl.OnDiceRollCompleted -= tilt;
+            DiceController.instance.diceList[0].transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+        };
+        DiceSwipeControl.OnDiceRollCompleted += tilt;
+        try
+        {
+            Click(RollButton);
+            Play(() => Clickable(RollButton), "the reroll");
+        }
+        finally
+        {
+            DiceSwipeControl.OnDiceRollCompleted -= tilt;
+        }
+        Assert.Equal("ReRoll", Find(Ui + "RollDiceView/RollDicePanel/RollDiceImage").GetComponent<UnityEngine.UI.Image>().overrideSprite.name);
+        Assert.False(Shown(Ui + "RollDiceView/RollDicePanel/GetOutOfJail"));
+        Click(RollButton);
+        Play(() => Shown(Dice + "1"), "the choice of a die");
+        Assert.True(Die(1) > 0 && Die(2) > 0);
+        Alone(2);
+        int value = Die(1) == 6 ? Die(2) : Die(1);
+        Click(Dice + (Die(1) == 6 ? 2 : 1));
+        Play(() => !Board.IsMyUserTurn, "the move");
+        Assert.Equal(value == 5 ? 9 : 2 + value, Me.currentTileIndex + 1);
+    }
 }
