@@ -52,6 +52,7 @@ public class OfflineJailTests : OfflineGame
         Assert.Equal(9, Me.currentTileIndex + 1);
 
         ToJail();
+        UntilMyTurn();
         int bucks = Me.melsavoBucks;
         ReleaseOption("PayToBank");
         Assert.False(Me.inJailZone);

@@ -67,7 +67,7 @@ public class OfflineTests : OfflineGame
         Assert.Equal(bucks, Me.melsavoBucks);
         Assert.Equal(49, Me.currentTileIndex + 1);
 
-        RollFor(v => v < 5, v => Place(Me, 49 - v));
+        RollFor(v => v < 5, v => { Place(Me, 49 - v); bucks = Me.melsavoBucks; });
         Play(() => Shown(buy + "Buy"), "the base offer");
         Click(buy + "Buy");
         Play(() => !Board.IsMyUserTurn, "the purchase");
@@ -85,7 +85,7 @@ public class OfflineTests : OfflineGame
     }
 
     [Fact]
-    public void Attack_FeePaidToTheAttacker_BothMoveToBases()
+    public void Attack_OnASpaceAndOnABase_FeePaidToTheAttacker_BothMoveToBases()
     {
         NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
         var enemy = Seat(PlayerColor.GREEN);
@@ -96,6 +96,14 @@ public class OfflineTests : OfflineGame
         Assert.Equal(theirs - Statics.atackFee, enemy.melsavoBucks);
         Assert.Equal(17, enemy.currentTileIndex + 1);
         Assert.Equal(25, Me.currentTileIndex + 1);
+
+        // on a base: the same, and no offer to buy it
+        RollFor(v => v < 5, v => { Place(enemy, 49); Place(Me, 49 - v); mine = Me.melsavoBucks; theirs = enemy.melsavoBucks; });
+        Play(() => !Board.IsMyUserTurn, "the attack on base 7");
+        Assert.Equal(mine + Statics.atackFee, Me.melsavoBucks);
+        Assert.Equal(theirs - Statics.atackFee, enemy.melsavoBucks);
+        Assert.Equal(41, enemy.currentTileIndex + 1);
+        Assert.Equal(57, Me.currentTileIndex + 1);
     }
 
     [Fact]
