@@ -36,7 +36,7 @@ public class OfflineJailTests : OfflineGame
     }
 
     [Fact]
-    public void Jail_FromAJailZoneSpace_SkipThreeTurns_PayTheBank_RollDoubles()
+    public void Jail_FromASpaceOrACard_SkipThreeTurns_PayTheBank_RollDoubles()
     {
         NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
         ToJail();
@@ -59,8 +59,17 @@ public class OfflineJailTests : OfflineGame
         Assert.Equal(bucks - 500, Me.melsavoBucks);
         Assert.Equal(9, Me.currentTileIndex + 1);
 
-        // rolled in jail: doubles free the piece; otherwise the turn counts as skipped
-        ToJail();
+        // sent by a card this time; rolled in jail, doubles free the piece, other rolls count as skipped turns
+        RollFor(v => v == 6, v =>
+        {
+            Alone(2);
+            Board.SetDecks("0,0~0,0");
+            BoardController.OnCreateDeck();
+        });
+        Play(() => Clickable(SilverDeck), "the decks");
+        Click(SilverDeck);
+        Play(() => !Board.IsMyUserTurn, "the jail");
+        Assert.True(Me.inJailZone);
         for (int turn = 0, skipped = 0; ; turn++)
         {
             Assert.True(turn < 20, "no doubles");

@@ -43,6 +43,17 @@ public class OfflineTests : OfflineGame
         Play(() => Status("MOVE 1 BASE"), "the card");
         Play(() => !Board.IsMyUserTurn, "the card's move");
         Assert.Equal(9, Me.currentTileIndex + 1);
+        RollFor(v => v == 6, v =>
+        {
+            Alone(2);
+            Board.SetDecks("4,4~2,2");
+            BoardController.OnCreateDeck();
+        });
+        Play(() => Clickable(SilverDeck), "the decks");
+        Click(SilverDeck);
+        Play(() => Status("MOVE 3 BASE"), "the card");
+        Play(() => !Board.IsMyUserTurn, "the card's move");
+        Assert.Equal(25, Me.currentTileIndex + 1);
         int value = RollFor(v => v > 1 && v < 5, v => Place(Me, 92 - v));
         Play(() => Status("Not a valid move..."), "the message");
         Play(() => !Board.IsMyUserTurn, "the turn to pass");
@@ -122,6 +133,19 @@ public class OfflineTests : OfflineGame
         RunUntil(() => Details(id).GetProperty("skullybucks").GetInt32() == 50, "the reward on the server");
         Click(Ui + "WinScreen/Home");
         RunUntil(() => Screen == "MainMenu", "the main menu");
+    }
+
+    [Fact]
+    public void Win_TheLastOpponentEliminated_GameOver()
+    {
+        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        var enemy = Seat(PlayerColor.GREEN);
+        RollFor(v => v < 5, v => { Place(enemy, 20); Place(Me, 162 - v, Level.KILLER); });
+        Play(() => Shown(Ui + "WinScreen/Home"), "the win screen");
+        Assert.False(enemy.isActive);
+        Assert.True(Board.IsGameOver());
+        Assert.Equal("Skuller Attacked Baserunner", Text(Ui + "WinScreen/Message"));
+        Assert.False(Shown(Ui + "WinScreen/BucksWon"));
     }
 
     [Fact]
