@@ -11,6 +11,11 @@ public abstract class OfflineGame : GameTest
 {
     protected const string Ui = "PlayCanvas/";
     protected const string RollButton = Ui + "RollDiceView/RollDicePanel/RollDice";
+    protected const string Dice = Ui + "SelectDiceView/SelectDicePanel/Dice";
+    protected const string SilverDeck = Ui + "SelectCardView/SelectCardPanel/SilverDeck";
+    protected const string Hold = Ui + "HoldGOJCardView/HoldCardPanel/Hold";
+    // what a turn without the wanted die may offer: a deck, the card to keep, a base to buy
+    static readonly string[] offers = { SilverDeck, Hold, Ui + "BuyBaseView/BuyBasePanel/Cancel" };
 
     protected static BoardData Board => BoardData.instance;
     protected static Player Seat(PlayerColor color) => Board.players.Find(p => p.playerColor == color);
@@ -71,14 +76,10 @@ public abstract class OfflineGame : GameTest
         return false;
     }
 
-    protected const string SilverDeck = Ui + "SelectCardView/SelectCardPanel/SilverDeck";
-    protected const string Hold = Ui + "HoldGOJCardView/HoldCardPanel/Hold";
-    protected const string Dice = Ui + "SelectDiceView/SelectDicePanel/Dice";
-
     /// <summary>
     /// The person's turns until a die shows a wanted value: before that die is chosen the piece is placed
     /// by <paramref name="place"/> (given the value); a turn without one moves the piece from position 2
-    /// by a die other than 6. Returns the value chosen.
+    /// by the smaller die (a card or a base offered on the way is taken or declined). Returns the value chosen.
     /// </summary>
     protected int RollFor(Func<int, bool> wanted, Action<int> place, int turns = 30)
     {
@@ -96,10 +97,10 @@ public abstract class OfflineGame : GameTest
                 return value;
             }
             Place(Me, 2);
-            Click(Dice + (Die(1) == 6 ? 2 : 1));
+            Click(Dice + (Die(1) <= Die(2) ? 1 : 2));
             for (string shown = null; Board.IsMyUserTurn; shown = null)
             {
-                Play(() => !Board.IsMyUserTurn || (shown = new[] { SilverDeck, Hold }.FirstOrDefault(Clickable)) != null, "the end of the turn");
+                Play(() => !Board.IsMyUserTurn || (shown = offers.FirstOrDefault(Clickable)) != null, "the end of the turn");
                 if (shown != null)
                     Click(shown);
             }
@@ -114,16 +115,6 @@ public abstract class OfflineGame : GameTest
     /// <summary>A status message shown on the screen.</summary>
     protected static bool Status(string message) =>
         UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.gameObject.activeInHierarchy && t.text == message);
-
-    /// <summary>Rolls and, where the choice of a die is offered, takes the first one; returns the value moved.</summary>
-    protected int RollAndChoose(int die = 1)
-    {
-        Click(RollButton);
-        Play(() => Shown(Ui + "SelectDiceView/SelectDicePanel/Dice" + die), "the choice of a die");
-        int value = Die(die);
-        Click(Ui + "SelectDiceView/SelectDicePanel/Dice" + die);
-        return value;
-    }
 
     /// <summary>The face up of a die at rest, as the game reads it.</summary>
     protected static int Die(int die) => DiceController.ReadDiceValue(DiceController.instance.diceList[die - 1].transform.localEulerAngles);
@@ -144,6 +135,4 @@ public abstract class OfflineGame : GameTest
         p.currentTileIndex = position - 1;
         p.SetPlayerOnReconnect();
     }
-
-    protected static BoardTile Tile(int position) => Board.tiles[position - 1].GetComponent<BoardTile>();
 }
