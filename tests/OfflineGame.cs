@@ -67,10 +67,16 @@ public abstract class OfflineGame : GameTest
     /// <summary>Waits for the person's roll after the opening roll, rolling there when asked (the computer players play meanwhile).</summary>
     protected void UntilMyTurn(float timeout = 300f)
     {
-        Play(() => Board != null && MyRoll && (!Board.isFirstTurnBattle || OpeningRoll()), "the person's turn", timeout);
+        Play(() => Board != null && MyRoll && (!Board.isFirstTurnBattle || RollNow()), "the person's turn", timeout);
     }
 
-    bool OpeningRoll()
+    /// <summary>Runs the opening roll, rolling when the person is asked to.</summary>
+    protected void OpeningRoll()
+    {
+        Play(() => Board != null && !Board.isFirstTurnBattle || (MyRoll && RollNow()), "the opening roll");
+    }
+
+    protected bool RollNow()
     {
         Click(RollButton);
         return false;
@@ -98,15 +104,21 @@ public abstract class OfflineGame : GameTest
             }
             Place(Me, 2);
             Click(Dice + (Die(1) <= Die(2) ? 1 : 2));
-            for (string shown = null; Board.IsMyUserTurn; shown = null)
-            {
-                Play(() => !Board.IsMyUserTurn || (shown = offers.FirstOrDefault(Clickable)) != null, "the end of the turn");
-                if (shown != null)
-                    Click(shown);
-            }
+            EndTurn();
         }
         Assert.Fail("no wanted die in " + turns + " turns");
         return 0;
+    }
+
+    /// <summary>Until the turn passes, taking a deck or the card offered, declining a base.</summary>
+    protected void EndTurn()
+    {
+        for (string shown = null; Board.IsMyUserTurn; shown = null)
+        {
+            Play(() => !Board.IsMyUserTurn || (shown = offers.FirstOrDefault(Clickable)) != null, "the end of the turn");
+            if (shown != null)
+                Click(shown);
+        }
     }
 
     protected static bool Clickable(string path) => Shown(path) && Find(path).GetComponent<UnityEngine.UI.Selectable>().interactable

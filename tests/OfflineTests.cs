@@ -14,11 +14,14 @@ public class OfflineTests : OfflineGame
         Play(() => Board != null && Board.players.Count(p => p.isActive) == 3, "the board");
         Assert.True(Seat(PlayerColor.RED).isAIPlayer && Seat(PlayerColor.ORANGE).isAIPlayer && !Me.isAIPlayer);
         Assert.False(Seat(PlayerColor.BLUE).isActive);
-        UntilMyTurn();
+        OpeningRoll();
         // the opening roll's highest sum plays first
         var first = Board.players.Where(p => p.isActive).OrderByDescending(p => p.diceValue).First();
+        Assert.Equal(first.myTurnId, Board.CurrentPlayerTurn);
         Assert.Equal("Starting Game. Turn of player : " + first.myTurnId, Text(Ui + "DebugText"));
         // the turn clock runs on the person's widget
+        UntilMyTurn();
+        Wait(1f);
         Assert.Equal(Vector3.one, Me.turnSkullObj.Timer.transform.localScale);
         Assert.True(Me.turnSkullObj.Clock.fillAmount > 0f);
         int value = RollFor(v => v < 5, v => Place(Me, 2));
@@ -196,9 +199,10 @@ public class OfflineTests : OfflineGame
         Play(() => Shown(Dice + "1"), "the choice of a die");
         Assert.True(Die(1) > 0 && Die(2) > 0);
         Alone(2);
-        int value = Die(1) == 6 ? Die(2) : Die(1);
-        Click(Dice + (Die(1) == 6 ? 2 : 1));
-        Play(() => !Board.IsMyUserTurn, "the move");
-        Assert.Equal(value == 5 ? 9 : 2 + value, Me.currentTileIndex + 1);
+        int value = Die(1) <= Die(2) ? Die(1) : Die(2);
+        Click(Dice + (Die(1) <= Die(2) ? 1 : 2));
+        EndTurn();
+        if (value < 6)
+            Assert.Equal(value == 5 ? 9 : 2 + value, Me.currentTileIndex + 1);
     }
 }

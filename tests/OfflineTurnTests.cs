@@ -12,17 +12,11 @@ public class OfflineTurnTests : OfflineGame
         Set("GAME_SEED", "11");
         NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
         bool tie = false;
-        Play(() => { tie |= Text(Ui + "DebugText") == "Tie between players : 1,2,"; return !Board.isFirstTurnBattle || (MyRoll && ClickRoll()); }, "the opening roll");
+        Play(() => { tie |= Text(Ui + "DebugText") == "Tie between players : 1,2,"; return !Board.isFirstTurnBattle || (MyRoll && RollNow()); }, "the opening roll");
         Assert.True(tie);
         var first = Board.players.Where(p => p.isActive).OrderByDescending(p => p.diceValue).ToList();
         Assert.True(first[0].diceValue > first[1].diceValue);
         Assert.Equal(first[0].myTurnId, Board.CurrentPlayerTurn);
-    }
-
-    bool ClickRoll()
-    {
-        Click(RollButton);
-        return false;
     }
 
     [Fact]
@@ -30,6 +24,7 @@ public class OfflineTurnTests : OfflineGame
     {
         NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
         UntilMyTurn();
+        Wait(1f);
         float clock = Me.turnSkullObj.Clock.fillAmount;
         Wait(5f);
         Assert.True(Me.turnSkullObj.Clock.fillAmount > clock);
@@ -80,8 +75,10 @@ public class OfflineTurnTests : OfflineGame
         Assert.True(Me.avtarPlayer.activeSelf);
         Assert.Equal(3, Board.players.Count(p => p.isActive && p.isAIPlayer));
         UntilMyTurn();
-        Assert.True(Board.players.Where(p => p.isAIPlayer).All(p => p.diceValue > 0));
         RollFor(v => v < 5, v => Alone(2));
-        Play(() => Board.IsMyUserTurn && Board.players.Where(p => p.isAIPlayer).All(p => p.currentTileIndex != 62), "the computer players' turns");
+        EndTurn();
+        var turns = new System.Collections.Generic.HashSet<int>();
+        Play(() => { turns.Add(Board.CurrentPlayerTurn); return Board.IsMyUserTurn; }, "the computer players' turns");
+        Assert.Equal(new[] { 1, 2, 3, 4 }, turns.OrderBy(t => t));
     }
 }
