@@ -9,11 +9,17 @@ public class OfflineTurnTests : OfflineGame
     [Fact]
     public void OpeningRoll_TieIsRolledAgainByTheTiedPlayers()
     {
-        Set("GAME_SEED", "11");
-        NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+        // the first seed from 11 whose opening roll ties (11 with the dice of this writing)
         bool tie = false;
-        Play(() => { tie |= Text(Ui + "DebugText") == "Tie between players : 1,2,"; return !Board.isFirstTurnBattle || (MyRoll && RollNow()); }, "the opening roll");
-        Assert.True(tie);
+        for (int seed = 11; !tie; seed++)
+        {
+            Assert.True(seed < 40, "no tie");
+            Set("GAME_SEED", seed.ToString());
+            Set("GAME_PREFS_DIR", System.IO.Path.Combine(folder, "prefs" + seed));
+            ScreenController.currentScreen = null;
+            NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
+            Play(() => { tie |= Text(Ui + "DebugText") == "Tie between players : 1,2,"; return !Board.isFirstTurnBattle || (MyRoll && RollNow()); }, "the opening roll");
+        }
         var first = Board.players.Where(p => p.isActive).OrderByDescending(p => p.diceValue).ToList();
         Assert.True(first[0].diceValue > first[1].diceValue);
         Assert.Equal(first[0].myTurnId, Board.CurrentPlayerTurn);
