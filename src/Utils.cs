@@ -118,6 +118,7 @@ public class Utils : MonoBehaviour
 
     public static MessageBox CreateMessageBox(bool okOnly, string text, bool autoHide = false)
     {
+        Debug.Log("Message: " + text.Replace("\n", " "));
         GameObject obj = Instantiate(instance.messageBoxPrefab, instance.popupParent);
         obj.SetActive(true);
         MessageBox messageBox = obj.GetComponent<MessageBox>();
