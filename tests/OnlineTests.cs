@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -30,5 +33,110 @@ public class OnlineTests : OnlineTest
 
         e.WaitFor("Message: Time Expired! Opponents not available.", 20);
         e.WaitScreen("Canvas/MainMenu/Play", 20);
+    }
+
+    // Friends room: one creates it and reads its code in the waiting room, a friend joins with the code,
+    // and a wrong code is refused.
+    [Fact]
+    public void FriendsRoomByCode()
+    {
+        Client a = SignIn("A"), b = SignIn("B"), c = SignIn("C");
+        a.Do("click Canvas/MainMenu/Play", "click Canvas/GameMode/PLAY_WITH_FRIENDS_NORMAL", "click Canvas/FriendsRoom/Create");
+        a.Do("click Canvas/PlayerSelection/Next", "click Canvas/ColorSelection/Join/Button");
+        string code = Regex.Match(a.WaitScreen("Room code : ", 20), @"Room code : (\w+)").Groups[1].Value;
+        foreach (var (client, text) in new[] { (b, code), (c, "nosuch" + code) })
+            client.Do("click Canvas/MainMenu/Play", "click Canvas/GameMode/PLAY_WITH_FRIENDS_NORMAL",
+                "type Canvas/FriendsRoom/Join/RoomCode " + text, "toggle Canvas/FriendsRoom/Colors/BLUE", "click Canvas/FriendsRoom/Join/Button");
+        c.WaitFor("Message: Error joining friends room. Try Again!", 20);
+        Assert.Contains("Skull_BLUE/Username  \"YOU\"", b.WaitScreen("Skull_RED/Username", 30));
+        Assert.Contains("Skull_RED/Username  \"YOU\"", a.WaitScreen("Skull_BLUE/Username", 30));
+    }
+
+    // A game between people: both reach the board, the opening roll resolves the same on both, the
+    // first turn is played and passes to the other player with the same board money on both.
+    [Fact]
+    public void GameTurnsShowTheSameOnBothClients()
+    {
+        var (a, b) = TwoPlayerGame();
+        var (mover, other) = OpeningRoll(a, b);
+        int from = other.Count;
+        PlayTurn(mover, other);
+        string s1 = mover.Screen(), s2 = other.Screen();
+        foreach (string color in new[] { "RED", "BLUE" })
+            Assert.Equal(Client.TextAt(s1, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"), Client.TextAt(s2, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+        Assert.True(other.Has("Status: ", from));
+    }
+
+    // The per-turn acknowledgement: while one client is held the other waits for its ack, the wait
+    // times out and the acks are asked again; once the held client runs on, the turn passes.
+    [Fact]
+    public void AckTimeOutResendsAndTheGameGoesOn()
+    {
+        var (a, b) = TwoPlayerGame();
+        // the master client (a, the room's creator) keeps the clock, so b is the one held
+        if (OpeningRoll(a, b).Item1 == b)
+            PlayTurn(b, a);
+        a.Do("click PlayCanvas/RollDiceView/RollDicePanel/RollDice", "click PlayCanvas/SelectDiceView/SelectDicePanel/Dice1");
+        b.Signal("STOP");
+        a.WaitScreen("Waiting for Opponent(s) : ", 40);
+        a.WaitScreen("Waiting for Opponent(s) : 1 sec", 10);
+        a.WaitScreen("Waiting for Opponent(s) : 4 sec", 10);
+        b.Signal("CONT");
+        PlayTurn(a, b);
+    }
+
+    (Client, Client) TwoPlayerGame()
+    {
+        Client a = SignIn("A"), b = SignIn("B");
+        Online(a, "2", "RED");
+        a.WaitScreen("Waiting for players : 1/2", 20);
+        Online(b, "2", "BLUE");
+        a.WaitScreen("Skull_BLUE/Username", 40);
+        b.WaitScreen("Skull_RED/Username", 20);
+        return (a, b);
+    }
+
+    static readonly string[] answers = { "/RollDice", "/Dice1", "/SilverDeck", "/BuyBaseView/BuyBasePanel/Cancel", "/UseCardPanel/Skip", "/Hold", "/PayToBank", "/Ok" };
+
+    // Clicks what the client's board asks of its player, if anything; returns the screen.
+    static string Answer(Client c)
+    {
+        string screen = c.Screen();
+        string line = screen.Split('\n').FirstOrDefault(l => l.Contains("  [button]") && answers.Any(x => l.Substring(0, l.IndexOf("  ")).EndsWith(x)));
+        if (line != null)
+            c.Send("click " + line.Substring(0, line.IndexOf("  ")));
+        return screen;
+    }
+
+    // Both roll for the first turn until it is decided; both show the same rolls. Returns (first player, other).
+    static (Client, Client) OpeningRoll(Client a, Client b)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(60);
+        string sa, sb;
+        do
+        {
+            Assert.True(DateTime.UtcNow < end, "no first turn:\n" + a.Tail(30) + "\n" + b.Tail(30));
+            sa = Answer(a);
+            sb = Answer(b);
+            Thread.Sleep(300);
+        }
+        while (!sa.Contains("Starting Game. Turn of player") || !sb.Contains("Starting Game. Turn of player"));
+        foreach (string color in new[] { "RED", "BLUE" })
+            Assert.Equal(Client.TextAt(sa, "PlayCanvas/SkullWidgets/Skull_" + color + "/DiceValue"), Client.TextAt(sb, "PlayCanvas/SkullWidgets/Skull_" + color + "/DiceValue"));
+        Assert.Equal(Client.TextAt(sa, "PlayCanvas/DebugText"), Client.TextAt(sb, "PlayCanvas/DebugText"));
+        string first = Regex.Match(sa, @"Turn of player : (\d)").Groups[1].Value;
+        return first == "1" ? (a, b) : (b, a);
+    }
+
+    // The mover plays its turn (answering what the board asks) until the other may roll.
+    static void PlayTurn(Client mover, Client other)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(60);
+        while (!other.Screen().Contains("RollDicePanel/RollDice  [button]"))
+        {
+            Assert.True(DateTime.UtcNow < end, "turn did not pass:\n" + mover.Tail(30) + "\n" + other.Tail(30));
+            Answer(mover);
+            Thread.Sleep(300);
+        }
     }
 }
