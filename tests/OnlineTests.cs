@@ -98,12 +98,13 @@ public class OnlineTests : OnlineTest
 
     static readonly string[] answers = { "/RollDice", "/Dice1", "/SilverDeck", "/BuyBaseView/BuyBasePanel/Cancel", "/UseCardPanel/Skip", "/Hold", "/PayToBank", "/Ok" };
 
-    // Clicks what the client's board asks of its player, if anything; returns the screen.
-    static string Answer(Client c)
+    // Clicks what the client's board asks of its player, if anything (nothing once the opening roll is
+    // decided, when `opening`); returns the screen.
+    static string Answer(Client c, bool opening = false)
     {
         string screen = c.Screen();
         string line = screen.Split('\n').FirstOrDefault(l => l.Contains("  [button]") && answers.Any(x => l.Substring(0, l.IndexOf("  ")).EndsWith(x)));
-        if (line != null)
+        if (line != null && !(opening && screen.Contains("Starting Game.")))
             c.Send("click " + line.Substring(0, line.IndexOf("  ")));
         return screen;
     }
@@ -112,20 +113,20 @@ public class OnlineTests : OnlineTest
     static (Client, Client) OpeningRoll(Client a, Client b)
     {
         DateTime end = DateTime.UtcNow.AddSeconds(60);
-        string sa, sb;
-        do
+        string sa = "", sb = "";
+        while (!sa.Contains("Starting Game.") || !sb.Contains("Starting Game."))
         {
             Assert.True(DateTime.UtcNow < end, "no first turn:\n" + a.Tail(30) + "\n" + b.Tail(30));
-            sa = Answer(a);
-            sb = Answer(b);
+            if (!sa.Contains("Starting Game."))
+                sa = Answer(a, true);
+            if (!sb.Contains("Starting Game."))
+                sb = Answer(b, true);
             Thread.Sleep(300);
         }
-        while (!sa.Contains("Starting Game. Turn of player") || !sb.Contains("Starting Game. Turn of player"));
         foreach (string color in new[] { "RED", "BLUE" })
             Assert.Equal(Client.TextAt(sa, "PlayCanvas/SkullWidgets/Skull_" + color + "/DiceValue"), Client.TextAt(sb, "PlayCanvas/SkullWidgets/Skull_" + color + "/DiceValue"));
         Assert.Equal(Client.TextAt(sa, "PlayCanvas/DebugText"), Client.TextAt(sb, "PlayCanvas/DebugText"));
-        string first = Regex.Match(sa, @"Turn of player : (\d)").Groups[1].Value;
-        return first == "1" ? (a, b) : (b, a);
+        return Regex.Match(sa, @"Turn of player : (\d)").Groups[1].Value == "1" ? (a, b) : (b, a);
     }
 
     // The mover plays its turn (answering what the board asks) until the other may roll.
