@@ -152,6 +152,11 @@ public sealed class Client : IDisposable
         }
     }
 
+    public string[] Lines(int from = 0)
+    {
+        lock (lines) return lines.Skip(from).ToArray();
+    }
+
     public bool Has(string text, int from = 0)
     {
         lock (lines) return lines.Skip(from).Any(l => l.Contains(text));
@@ -212,6 +217,9 @@ public sealed class Client : IDisposable
 
     public void Dispose()
     {
+        string logs = Environment.GetEnvironmentVariable("ONLINE_TEST_LOGS");
+        if (!string.IsNullOrEmpty(logs))
+            lock (lines) File.WriteAllLines(Path.Combine(logs, Name + "-" + DateTime.Now.Ticks + ".log"), lines);
         try
         {
             if (!process.HasExited)

@@ -58,7 +58,7 @@ public class OnlineTests : OnlineTest
     public void GameTurnsShowTheSameOnBothClients()
     {
         var (a, b) = TwoPlayerGame();
-        var (mover, other) = OpeningRoll(a, b);
+        Client mover = OpeningRoll(a, b), other = mover == a ? b : a;
         int from = other.Count;
         PlayTurn(mover, other);
         string s1 = mover.Screen(), s2 = other.Screen();
@@ -74,7 +74,7 @@ public class OnlineTests : OnlineTest
     {
         var (a, b) = TwoPlayerGame();
         // the master client (a, the room's creator) keeps the clock, so b is the one held
-        if (OpeningRoll(a, b).Item1 == b)
+        if (OpeningRoll(a, b) == b)
             PlayTurn(b, a);
         a.Do("click PlayCanvas/RollDiceView/RollDicePanel/RollDice", "click PlayCanvas/SelectDiceView/SelectDicePanel/Dice1");
         b.Signal("STOP");
@@ -83,6 +83,41 @@ public class OnlineTests : OnlineTest
         a.WaitScreen("Waiting for Opponent(s) : 4 sec", 10);
         b.Signal("CONT");
         PlayTurn(a, b);
+    }
+
+    // Three play; one drops out (its process dies): the others go on without it. It starts again, signs
+    // in by itself and rejoins the stored room, and the board comes back from the sync data. Then one
+    // leaves by the exit button and loses, and the last one wins.
+    [Fact]
+    public void DisconnectRejoinAndLeave()
+    {
+        Client a = SignIn("A"), b = SignIn("B"), c = SignIn("C");
+        Online(a, "3", "RED");
+        a.WaitScreen("Waiting for players : 1/3", 20);
+        Online(b, "3", "GREEN");
+        b.WaitScreen("Waiting for players : 2/3", 20);
+        Online(c, "3", "BLUE");
+        foreach (Client x in new[] { a, b, c })
+            x.WaitScreen("Skull_BLUE/Username", 40);
+        OpeningRoll(a, b, c);
+        c.Kill();
+        a.WaitFor("PlayerExitGame", 20);
+        Assert.DoesNotContain("Skull_BLUE/Username", a.WaitScreen("Skull_GREEN/Username", 10));
+        int fa = a.Count, fb = b.Count;
+        c = Start("C");
+        c.WaitFor("Message: Connecting to last room...", 30);
+        c.WaitScreen("PlayCanvas/Pause/PauseButton", 20);
+        DateTime end = DateTime.UtcNow.AddSeconds(60);
+        while (!a.Has("> click PlayCanvas/SelectDiceView", fa) || !b.Has("> click PlayCanvas/SelectDiceView", fb))
+        {
+            Assert.True(DateTime.UtcNow < end, "A and B did not go on:\n" + a.Tail(30) + "\n" + b.Tail(30));
+            Answer(a);
+            Answer(b);
+            Thread.Sleep(300);
+        }
+        a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
+        Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
+        b.WaitScreen("WinScreen/Home", 30);
     }
 
     (Client, Client) TwoPlayerGame()
@@ -104,29 +139,36 @@ public class OnlineTests : OnlineTest
     {
         string screen = c.Screen();
         string line = screen.Split('\n').FirstOrDefault(l => l.Contains("  [button]") && answers.Any(x => l.Substring(0, l.IndexOf("  ")).EndsWith(x)));
-        if (line != null && !(opening && screen.Contains("Starting Game.")))
+        if (line != null && !(opening && c.Has("ShowParticle=Appear")))
             c.Send("click " + line.Substring(0, line.IndexOf("  ")));
         return screen;
     }
 
-    // Both roll for the first turn until it is decided; both show the same rolls. Returns (first player, other).
-    static (Client, Client) OpeningRoll(Client a, Client b)
+    // All roll for the first turn until it is decided (the start particle shows); all show the same
+    // rolls and the same first player. Returns the first player.
+    static Client OpeningRoll(params Client[] cs)
     {
-        DateTime end = DateTime.UtcNow.AddSeconds(60);
-        string sa = "", sb = "";
-        while (!sa.Contains("Starting Game.") || !sb.Contains("Starting Game."))
+        DateTime end = DateTime.UtcNow.AddSeconds(90);
+        while (!cs.Any(c => c.Has("ShowParticle=Appear")))
         {
-            Assert.True(DateTime.UtcNow < end, "no first turn:\n" + a.Tail(30) + "\n" + b.Tail(30));
-            if (!sa.Contains("Starting Game."))
-                sa = Answer(a, true);
-            if (!sb.Contains("Starting Game."))
-                sb = Answer(b, true);
+            Assert.True(DateTime.UtcNow < end, "no first turn:\n" + string.Join("\n", cs.Select(c => c.Tail(20))));
+            foreach (Client c in cs)
+                Answer(c, true);
             Thread.Sleep(300);
         }
-        foreach (string color in new[] { "RED", "BLUE" })
-            Assert.Equal(Client.TextAt(sa, "PlayCanvas/SkullWidgets/Skull_" + color + "/DiceValue"), Client.TextAt(sb, "PlayCanvas/SkullWidgets/Skull_" + color + "/DiceValue"));
-        Assert.Equal(Client.TextAt(sa, "PlayCanvas/DebugText"), Client.TextAt(sb, "PlayCanvas/DebugText"));
-        return Regex.Match(sa, @"Turn of player : (\d)").Groups[1].Value == "1" ? (a, b) : (b, a);
+        foreach (Client c in cs)
+            c.WaitFor("ShowParticle=Appear", 10);
+        string[] screens = cs.Select(c => c.Screen()).ToArray();
+        foreach (string path in new[] { "RED/DiceValue", "GREEN/DiceValue", "ORANGE/DiceValue", "BLUE/DiceValue" })
+            Assert.Single(screens.Select(x => Client.TextAt(x, "PlayCanvas/SkullWidgets/Skull_" + path)).Distinct());
+        string[] first = cs.Select(c => c.Lines().TakeWhile(l => l != "ShowParticle=Appear").Last(l => l.StartsWith("model.CurrentPlayerTurn==="))).ToArray();
+        Assert.Single(first.Distinct());
+        return cs.Single(c => Client.TextAt(screens[Array.IndexOf(cs, c)], "PlayCanvas/SkullWidgets/Skull_" + Color(first[0].Substring(first[0].Length - 1)) + "/Username") == "YOU");
+    }
+
+    static string Color(string turnId)
+    {
+        return ((Config.PlayerColor)int.Parse(turnId)).ToString();
     }
 
     // The mover plays its turn (answering what the board asks) until the other may roll.

@@ -44,6 +44,8 @@ public static partial class PlayScene
         Set(pauseScreen.GetComponent<PauseScreenView>(), "resumeButton", Btn("Resume", pauseScreen.transform, "Resume"));
         Set(pauseScreen.GetComponent<PauseScreenView>(), "closeButton", Btn("Close", pauseScreen.transform, "X"));
         Btn("Exit", pauseScreen.transform, "Exit game", pauseScreen.GetComponent<LoadHomeScene>().OnButtonClicked);
+        // online games have no pause: their exit sits on the board
+        Btn("Exit", canvas, "Exit game", pauseScreen.GetComponent<LoadHomeScene>().OnButtonClicked);
         screens.screens = new List<GameObject>();
         screens.popups = new List<GameObject> { pauseScreen };
 

@@ -511,14 +511,19 @@ namespace Photon.Pun
                 case "props":
                     int target = (int)m["target"];
                     Hashtable changed = PunWire.ReadProps(m["props"]);
+                    // this client's own change was merged when it was set; its echo only raises the
+                    // callback, so a later local change is never undone by an older echo
+                    bool own = (int)m["from"] == localPlayer.ActorNumber;
                     if (target == 0)
                     {
-                        room.CustomProperties.MergeProperties(changed);
+                        if (!own)
+                            room.CustomProperties.MergeProperties(changed);
                         Raise(t => t.OnRoomPropertiesUpdate(changed));
                     }
                     else if (room.GetPlayer(target) is Player player)
                     {
-                        player.CustomProperties.MergeProperties(changed);
+                        if (!own)
+                            player.CustomProperties.MergeProperties(changed);
                         Raise(t => t.OnPlayerPropertiesUpdate(player, changed));
                     }
                     break;
