@@ -6,6 +6,8 @@ using Xunit;
 
 public class OnlineTests : OnlineTest
 {
+    public OnlineTests() : base(PaidGuests("A", "B", "C", "D")) { }
+
     // Random match: two players asking for 2 players meet (the second gets a free colour) and start when
     // the room is full; two asking for a global room start with those present when the countdown ends;
     // one alone in a 3-player room is told the time expired and leaves.
@@ -120,6 +122,48 @@ public class OnlineTests : OnlineTest
         b.WaitScreen("WinScreen/Home", 30);
     }
 
+    // Team vs team (a full-version mode) with four players: chat on the public channel reaches all, on
+    // the team channel only the team-mate; a player borrows from the team-mate, who lends, and the
+    // money moves the same on every client.
+    [Fact]
+    public void TeamGameChatAndBorrowing()
+    {
+        Client[] cs = { SignIn("A"), SignIn("B"), SignIn("C"), SignIn("D") };
+        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" };
+        for (int i = 0; i < 4; i++)
+        {
+            Online(cs[i], null, colors[i], "TEAM_VS_TEAM");
+            cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
+        }
+        foreach (Client c in cs)
+            c.WaitScreen("Skull_BLUE/Username", 40);
+        Client a = cs[0], b = cs[1], c3 = cs[2];
+        OpeningRoll(cs);
+
+        a.Send("type PlayCanvas/Chat/ChatPanel/Message hello all", "click PlayCanvas/Chat/ChatPanel/Send");
+        foreach (Client c in cs)
+            c.WaitScreen(": hello all", 10);
+        a.Send("click PlayCanvas/Chat/ChatPanel/Private", "type PlayCanvas/Chat/ChatPanel/Message team only", "click PlayCanvas/Chat/ChatPanel/Send");
+        foreach (Client c in new[] { b, c3 })
+            c.Send("click PlayCanvas/Chat/ChatPanel/Private");
+        Assert.Contains(": team only", b.WaitScreen("Messages/ChatArea", 10));
+        Thread.Sleep(1000);
+        Assert.DoesNotContain("team only", c3.Screen());
+
+        string before = a.Screen();
+        a.Do("click PlayCanvas/BorrowMoney/Borrow");
+        b.Do("type PlayCanvas/LendMoneyView/LendMoneyPanel/Amount 300", "click PlayCanvas/LendMoneyView/LendMoneyPanel/Lend");
+        a.WaitScreen("LendResponsePanel/Ok", 20);
+        int bucks(string screen, string color) => int.Parse(Client.TextAt(screen, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+        Thread.Sleep(1000);
+        foreach (Client c in cs)
+        {
+            string screen = c.Screen();
+            Assert.Equal(bucks(before, "RED") + 300, bucks(screen, "RED"));
+            Assert.Equal(bucks(before, "ORANGE") - 300, bucks(screen, "ORANGE"));
+        }
+    }
+
     (Client, Client) TwoPlayerGame()
     {
         Client a = SignIn("A"), b = SignIn("B");
@@ -163,7 +207,7 @@ public class OnlineTests : OnlineTest
             Assert.Single(screens.Select(x => Client.TextAt(x, "PlayCanvas/SkullWidgets/Skull_" + path)).Distinct());
         string[] first = cs.Select(c => c.Lines().TakeWhile(l => l != "ShowParticle=Appear").Last(l => l.StartsWith("model.CurrentPlayerTurn==="))).ToArray();
         Assert.Single(first.Distinct());
-        return cs.Single(c => Client.TextAt(screens[Array.IndexOf(cs, c)], "PlayCanvas/SkullWidgets/Skull_" + Color(first[0].Substring(first[0].Length - 1)) + "/Username") == "YOU");
+        return cs.Single(c => Client.TextAt(screens[Array.IndexOf(cs, c)], "PlayCanvas/SkullWidgets/Skull_" + Color(first[0].Substring(first[0].Length - 1)) + "/Username").EndsWith("YOU"));
     }
 
     static string Color(string turnId)
