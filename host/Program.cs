@@ -216,7 +216,13 @@ public static class Program
             if (!b.interactable || !b.enabled)
                 Console.WriteLine("! button is not interactable");
             else
+            {
                 b.onClick.Invoke();
+                // as with a touch, the object's other click handlers run too (e.g. ChannelSelector)
+                foreach (MonoBehaviour other in t.GetComponents<MonoBehaviour>())
+                    if (other != b && other is IPointerClickHandler h)
+                        h.OnPointerClick(new PointerEventData(EventSystem.current));
+            }
             return;
         }
         if (t.GetComponent<Toggle>() != null)

@@ -161,6 +161,7 @@ public class OnlineTests : OnlineTest
             string screen = c.Screen();
             Assert.Equal(bucks(before, "RED") + 300, bucks(screen, "RED"));
             Assert.Equal(bucks(before, "ORANGE") - 300, bucks(screen, "ORANGE"));
+            Assert.False(c.Has("Exception"), c.Name + " threw");
         }
     }
 
