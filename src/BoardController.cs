@@ -507,6 +507,7 @@ public class BoardController : MonoBehaviour
     void PassTurnToNextPlayer(string syncData = null)
     {
         OnResetTileTaskCompleted();
+        OnSyncReconnectingPlayers(syncData);
         // During the opening roll, once everyone has rolled, the turn is not advanced; the tie
         // check runs after a one-second wait instead.
         if (model.IsFirstTurnOver)
@@ -514,7 +515,6 @@ public class BoardController : MonoBehaviour
             WaitAndProcessTie();
             return;
         }
-        OnSyncReconnectingPlayers(syncData);
 
         OnShowHideUI(false);
         OnStopPlayerTimer();

@@ -55,9 +55,12 @@ public class ShuffleCards : MonoBehaviour
     /// </summary>
     void DrawCard(string deckColor)
     {
-        // A player who rejoined missed the start; the order comes from the synced game instead.
+        // A player who rejoined missed the start; the order comes from the synced game instead
+        // (before the first sync it knows no order and sees no card).
         if (silverDeck.Count == 0 || goldDeck.Count == 0)
         {
+            if (BoardData.instance.deckDataStr == null)
+                return;
             BoardData.instance.SetDecks(BoardData.instance.deckDataStr);
             CreateDeck();
         }

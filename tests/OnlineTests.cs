@@ -108,7 +108,7 @@ public class OnlineTests : OnlineTest
         int fa = a.Count, fb = b.Count;
         c = Start("C");
         c.WaitFor("Message: Connecting to last room...", 30);
-        c.WaitScreen("PlayCanvas/Pause/PauseButton", 20);
+        c.WaitScreen("PlayCanvas/Exit", 20);
         DateTime end = DateTime.UtcNow.AddSeconds(60);
         while (!a.Has("> click PlayCanvas/SelectDiceView", fa) || !b.Has("> click PlayCanvas/SelectDiceView", fb))
         {
@@ -117,6 +117,9 @@ public class OnlineTests : OnlineTest
             Answer(b);
             Thread.Sleep(300);
         }
+        // the rejoined client follows the turns from the synced game
+        Assert.Equal(a.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")), c.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")));
+        Assert.False(c.Has("Exception"), c.Tail(40));
         a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
         Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
         b.WaitScreen("WinScreen/Home", 30);
