@@ -103,6 +103,11 @@ public class ReconnectController : MonoBehaviour
         gameModel.roomType = syncData.gameDetails.roomType;
         gameModel.totalPlayers = syncData.gameDetails.totalPlayers;
 
+        // The rejoiner missed the start: its board is set up as at the start, from the synced decks
+        // and its own synced seat, and the synced details below are laid over it.
+        gameModel.myPlayerColor = (Config.PlayerColor)playerDetails.Find(p => p.userId == UserProfileModel.instance.user_id).turnId;
+        PhotonRPCController.OnStartGame(boardDetails.deckDataStr);
+
         int i = 0;
         // The tile details list must have at least as many entries as there are tiles.
         foreach (GameObject tile in boardData.tiles)
@@ -124,7 +129,7 @@ public class ReconnectController : MonoBehaviour
             player.isAIPlayer = _playerDetails.isAIPlayer;
             player.isCompetingFTBattle = _playerDetails.isCompetingFTBattle;
             player.level = _playerDetails.level;
-            player.melsavoBucks = _playerDetails.melsavoBucks;
+            player.AddToMelsavoBucks(_playerDetails.melsavoBucks - player.melsavoBucks);
             player.myTurnId = _playerDetails.turnId;
             player.userId = _playerDetails.userId;
             player.username = _playerDetails.username;

@@ -117,8 +117,12 @@ public class OnlineTests : OnlineTest
             Answer(b);
             Thread.Sleep(300);
         }
-        // the rejoined client follows the turns from the synced game
+        // the rejoined client follows the turns from the synced game, its board restored
         Assert.Equal(a.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")), c.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")));
+        string sa = a.Screen(), sc = c.Screen();
+        foreach (string color in new[] { "RED", "GREEN" })
+            Assert.Equal(Client.TextAt(sa, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"), Client.TextAt(sc, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+        Assert.Equal(Client.TextAt(sa, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"), Client.TextAt(sc, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"));
         Assert.False(c.Has("Exception"), c.Tail(40));
         a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
         Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
