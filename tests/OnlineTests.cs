@@ -1,0 +1,237 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+public class OnlineTests : OnlineTest
+{
+    public OnlineTests() : base(PaidGuests("A", "B", "C", "D")) { }
+
+    // Random match: two players asking for 2 players meet (the second gets a free colour) and start when
+    // the room is full; two asking for a global room start with those present when the countdown ends;
+    // one alone in a 3-player room is told the time expired and leaves.
+    [Fact]
+    public void RandomMatchCountdownAndGlobalRoom()
+    {
+        Client a = SignIn("A"), b = SignIn("B"), c = SignIn("C"), d = SignIn("D"), e = SignIn("E");
+        Online(a, "2", "RED");
+        Online(c, "global", "BLUE");
+        Online(e, "3", "RED");
+        a.WaitScreen("Waiting for players : 1/2", 20);
+        c.WaitScreen("Waiting for players : 1/4", 20);
+        Online(b, "2", "RED");
+        Online(d, "global", "BLUE");
+        b.WaitFor("Message: Your color has changed to :  GREEN", 20);
+        string screen = a.WaitScreen("Skull_GREEN/Username", 40);
+        Assert.Equal("YOU", Client.TextAt(screen, "PlayCanvas/SkullWidgets/Skull_RED/Username"));
+        screen = b.WaitScreen("Skull_RED/Username", 20);
+        Assert.Equal("YOU", Client.TextAt(screen, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"));
+
+        d.WaitFor("Message: Your color has changed to :  RED", 20);
+        Assert.Contains("Starting game with 2 players...", c.WaitScreen("Starting game with", 45));
+        Assert.Contains("Skull_BLUE/Username  \"YOU\"", c.WaitScreen("Skull_RED/Username", 30));
+        Assert.Contains("Skull_RED/Username  \"YOU\"", d.WaitScreen("Skull_BLUE/Username", 30));
+
+        e.WaitFor("Message: Time Expired! Opponents not available.", 20);
+        e.WaitScreen("Canvas/MainMenu/Play", 20);
+    }
+
+    // Friends room: one creates it and reads its code in the waiting room, a friend joins with the code,
+    // and a wrong code is refused.
+    [Fact]
+    public void FriendsRoomByCode()
+    {
+        Client a = SignIn("A"), b = SignIn("B"), c = SignIn("C");
+        a.Do("click Canvas/MainMenu/Play", "click Canvas/GameMode/PLAY_WITH_FRIENDS_NORMAL", "click Canvas/FriendsRoom/Create");
+        a.Do("click Canvas/PlayerSelection/Next", "click Canvas/ColorSelection/Join/Button");
+        string code = Regex.Match(a.WaitScreen("Room code : ", 20), @"Room code : (\w+)").Groups[1].Value;
+        foreach (var (client, text) in new[] { (b, code), (c, "nosuch" + code) })
+            client.Do("click Canvas/MainMenu/Play", "click Canvas/GameMode/PLAY_WITH_FRIENDS_NORMAL",
+                "type Canvas/FriendsRoom/Join/RoomCode " + text, "toggle Canvas/FriendsRoom/Colors/BLUE", "click Canvas/FriendsRoom/Join/Button");
+        c.WaitFor("Message: Error joining friends room. Try Again!", 20);
+        Assert.Contains("Skull_BLUE/Username  \"YOU\"", b.WaitScreen("Skull_RED/Username", 30));
+        Assert.Contains("Skull_RED/Username  \"YOU\"", a.WaitScreen("Skull_BLUE/Username", 30));
+    }
+
+    // A game between people: both reach the board, the opening roll resolves the same on both, the
+    // first turn is played and passes to the other player with the same board money on both.
+    [Fact]
+    public void GameTurnsShowTheSameOnBothClients()
+    {
+        var (a, b) = TwoPlayerGame();
+        Client mover = OpeningRoll(a, b), other = mover == a ? b : a;
+        int from = other.Count;
+        PlayTurn(mover, other);
+        string s1 = mover.Screen(), s2 = other.Screen();
+        foreach (string color in new[] { "RED", "BLUE" })
+            Assert.Equal(Client.TextAt(s1, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"), Client.TextAt(s2, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+        Assert.True(other.Has("Status: ", from));
+    }
+
+    // The per-turn acknowledgement: while one client is held the other waits for its ack, the wait
+    // times out and the acks are asked again; once the held client runs on, the turn passes.
+    [Fact]
+    public void AckTimeOutResendsAndTheGameGoesOn()
+    {
+        var (a, b) = TwoPlayerGame();
+        // the master client (a, the room's creator) keeps the clock, so b is the one held
+        if (OpeningRoll(a, b) == b)
+            PlayTurn(b, a);
+        a.Do("click PlayCanvas/RollDiceView/RollDicePanel/RollDice", "click PlayCanvas/SelectDiceView/SelectDicePanel/Dice1");
+        b.Signal("STOP");
+        a.WaitScreen("Waiting for Opponent(s) : ", 40);
+        a.WaitScreen("Waiting for Opponent(s) : 1 sec", 10);
+        a.WaitScreen("Waiting for Opponent(s) : 4 sec", 10);
+        b.Signal("CONT");
+        PlayTurn(a, b);
+    }
+
+    // Three play; one drops out (its process dies): the others go on without it. It starts again, signs
+    // in by itself and rejoins the stored room, and the board comes back from the sync data. Then one
+    // leaves by the exit button and loses, and the last one wins.
+    [Fact]
+    public void DisconnectRejoinAndLeave()
+    {
+        Client a = SignIn("A"), b = SignIn("B"), c = SignIn("C");
+        Online(a, "3", "RED");
+        a.WaitScreen("Waiting for players : 1/3", 20);
+        Online(b, "3", "GREEN");
+        b.WaitScreen("Waiting for players : 2/3", 20);
+        Online(c, "3", "BLUE");
+        foreach (Client x in new[] { a, b, c })
+            x.WaitScreen("Skull_BLUE/Username", 40);
+        OpeningRoll(a, b, c);
+        c.Kill();
+        a.WaitFor("PlayerExitGame", 20);
+        Assert.DoesNotContain("Skull_BLUE/Username", a.WaitScreen("Skull_GREEN/Username", 10));
+        int fa = a.Count, fb = b.Count;
+        c = Start("C");
+        c.WaitFor("Message: Connecting to last room...", 30);
+        c.WaitScreen("PlayCanvas/Exit", 20);
+        DateTime end = DateTime.UtcNow.AddSeconds(60);
+        while (!a.Has("> click PlayCanvas/SelectDiceView", fa) || !b.Has("> click PlayCanvas/SelectDiceView", fb))
+        {
+            Assert.True(DateTime.UtcNow < end, "A and B did not go on:\n" + a.Tail(30) + "\n" + b.Tail(30));
+            Answer(a);
+            Answer(b);
+            Thread.Sleep(300);
+        }
+        // the rejoined client follows the turns from the synced game, its board restored
+        Assert.Equal(a.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")), c.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")));
+        string sa = a.Screen(), sc = c.Screen();
+        foreach (string color in new[] { "RED", "GREEN" })
+            Assert.Equal(Client.TextAt(sa, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"), Client.TextAt(sc, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+        Assert.Equal(Client.TextAt(sa, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"), Client.TextAt(sc, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"));
+        Assert.False(c.Has("Exception"), c.Tail(40));
+        a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
+        Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
+        b.WaitScreen("WinScreen/Home", 30);
+    }
+
+    // Team vs team (a full-version mode) with four players: chat on the public channel reaches all, on
+    // the team channel only the team-mate; a player borrows from the team-mate, who lends, and the
+    // money moves the same on every client.
+    [Fact]
+    public void TeamGameChatAndBorrowing()
+    {
+        Client[] cs = { SignIn("A"), SignIn("B"), SignIn("C"), SignIn("D") };
+        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" };
+        for (int i = 0; i < 4; i++)
+        {
+            Online(cs[i], null, colors[i], "TEAM_VS_TEAM");
+            cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
+        }
+        foreach (Client c in cs)
+            c.WaitScreen("Skull_BLUE/Username", 40);
+        Client a = cs[0], b = cs[1], c3 = cs[2];
+        OpeningRoll(cs);
+
+        a.Send("type PlayCanvas/Chat/ChatPanel/Message hello all", "click PlayCanvas/Chat/ChatPanel/Send");
+        foreach (Client c in cs)
+            c.WaitScreen(": hello all", 10);
+        a.Send("click PlayCanvas/Chat/ChatPanel/Private", "type PlayCanvas/Chat/ChatPanel/Message team only", "click PlayCanvas/Chat/ChatPanel/Send");
+        foreach (Client c in new[] { b, c3 })
+            c.Send("click PlayCanvas/Chat/ChatPanel/Private");
+        Assert.Contains(": team only", b.WaitScreen("Messages/ChatArea", 10));
+        Thread.Sleep(1000);
+        Assert.DoesNotContain("team only", c3.Screen());
+
+        string before = a.Screen();
+        a.Do("click PlayCanvas/BorrowMoney/Borrow");
+        b.Do("type PlayCanvas/LendMoneyView/LendMoneyPanel/Amount 300", "click PlayCanvas/LendMoneyView/LendMoneyPanel/Lend");
+        a.WaitScreen("LendResponsePanel/Ok", 20);
+        int bucks(string screen, string color) => int.Parse(Client.TextAt(screen, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+        Thread.Sleep(1000);
+        foreach (Client c in cs)
+        {
+            string screen = c.Screen();
+            Assert.Equal(bucks(before, "RED") + 300, bucks(screen, "RED"));
+            Assert.Equal(bucks(before, "ORANGE") - 300, bucks(screen, "ORANGE"));
+            Assert.False(c.Has("Exception"), c.Name + " threw");
+        }
+    }
+
+    (Client, Client) TwoPlayerGame()
+    {
+        Client a = SignIn("A"), b = SignIn("B");
+        Online(a, "2", "RED");
+        a.WaitScreen("Waiting for players : 1/2", 20);
+        Online(b, "2", "BLUE");
+        a.WaitScreen("Skull_BLUE/Username", 40);
+        b.WaitScreen("Skull_RED/Username", 20);
+        return (a, b);
+    }
+
+    static readonly string[] answers = { "/RollDice", "/Dice1", "/SilverDeck", "/BuyBaseView/BuyBasePanel/Cancel", "/UseCardPanel/Skip", "/Hold", "/PayToBank", "/Ok" };
+
+    // Clicks what the client's board asks of its player, if anything (nothing once the opening roll is
+    // decided, when `opening`); returns the screen.
+    static string Answer(Client c, bool opening = false)
+    {
+        string screen = c.Screen();
+        string line = screen.Split('\n').FirstOrDefault(l => l.Contains("  [button]") && answers.Any(x => l.Substring(0, l.IndexOf("  ")).EndsWith(x)));
+        if (line != null && !(opening && c.Has("ShowParticle=Appear")))
+            c.Send("click " + line.Substring(0, line.IndexOf("  ")));
+        return screen;
+    }
+
+    // All roll for the first turn until it is decided (the start particle shows); all show the same
+    // rolls and the same first player. Returns the first player.
+    static Client OpeningRoll(params Client[] cs)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(90);
+        while (!cs.Any(c => c.Has("ShowParticle=Appear")))
+        {
+            Assert.True(DateTime.UtcNow < end, "no first turn:\n" + string.Join("\n", cs.Select(c => c.Tail(20))));
+            foreach (Client c in cs)
+                Answer(c, true);
+            Thread.Sleep(300);
+        }
+        foreach (Client c in cs)
+            c.WaitFor("ShowParticle=Appear", 10);
+        string[] screens = cs.Select(c => c.Screen()).ToArray();
+        foreach (string path in new[] { "RED/DiceValue", "GREEN/DiceValue", "ORANGE/DiceValue", "BLUE/DiceValue" })
+            Assert.Single(screens.Select(x => Client.TextAt(x, "PlayCanvas/SkullWidgets/Skull_" + path)).Distinct());
+        string[] first = cs.Select(c => c.Lines().TakeWhile(l => l != "ShowParticle=Appear").Last(l => l.StartsWith("model.CurrentPlayerTurn==="))).ToArray();
+        Assert.Single(first.Distinct());
+        return cs.Single(c => Client.TextAt(screens[Array.IndexOf(cs, c)], "PlayCanvas/SkullWidgets/Skull_" + Color(first[0].Substring(first[0].Length - 1)) + "/Username").EndsWith("YOU"));
+    }
+
+    static string Color(string turnId)
+    {
+        return ((Config.PlayerColor)int.Parse(turnId)).ToString();
+    }
+
+    // The mover plays its turn (answering what the board asks) until the other may roll.
+    static void PlayTurn(Client mover, Client other)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(60);
+        while (!other.Screen().Contains("RollDicePanel/RollDice  [button]"))
+        {
+            Assert.True(DateTime.UtcNow < end, "turn did not pass:\n" + mover.Tail(30) + "\n" + other.Tail(30));
+            Answer(mover);
+            Thread.Sleep(300);
+        }
+    }
+}
