@@ -28,9 +28,10 @@ public abstract class OfflineGame : GameTest
     {
         string name = "player" + Guid.NewGuid().ToString("N").Substring(0, 6);
         int id = NewAccount(name, 0, gold);
-        if (mode != GameMode.VS_COMPUTER)
-            Api("UpdateFullVersion", "user_id", id);
+        Set("GAME_PLATFORM", "Android");
         LogIn(name);
+        if (mode != GameMode.VS_COMPUTER)
+            BuyFullVersion();
         menu?.Invoke(id);
         Click("Canvas/MainMenu/Play");
         RunUntil(() => Shown("Canvas/GameMode/" + mode), "the game modes");
