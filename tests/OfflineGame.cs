@@ -24,10 +24,10 @@ public abstract class OfflineGame : GameTest
 
     protected string waiting;
 
-    protected int NewGame(GameMode mode, int players, PlayerColor colour, int gold = 0, Action<int> menu = null)
+    protected int NewGame(GameMode mode, int players, PlayerColor colour, int gold = 0, Action<int> menu = null, int skullybucks = 0)
     {
         string name = "player" + Guid.NewGuid().ToString("N").Substring(0, 6);
-        int id = NewAccount(name, 0, gold);
+        int id = NewAccount(name, skullybucks, gold);
         Set("GAME_PLATFORM", "Android");
         LogIn(name);
         if (mode != GameMode.VS_COMPUTER)
