@@ -64,10 +64,7 @@ public class WalletTests : OfflineGame
         {
             Play(() => Shown(Wallet + "Use") || MyRoll, "the wallet or the person's turn", 300f);
             if (Shown(Wallet + "Use"))
-            {
-                Console.WriteLine("attacked after " + turn + " turns, at " + Time.time + " s");
                 return;
-            }
             Click(RollButton);
             Play(() => Shown(Dice + "1"), "the choice of a die");
             Alone(2);
