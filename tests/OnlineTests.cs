@@ -93,7 +93,8 @@ public class OnlineTests : OnlineTest
     [Fact]
     public void DisconnectRejoinAndLeave()
     {
-        Client a = SignIn("A"), b = SignIn("B"), c = SignIn("C");
+        // at half the usual speed, so that a loaded machine still answers each turn before its timer runs out
+        Client a = SignIn("A", 2f), b = SignIn("B", 2f), c = SignIn("C", 2f);
         Online(a, "3", "RED");
         a.WaitScreen("Waiting for players : 1/3", 20);
         Online(b, "3", "GREEN");
@@ -106,7 +107,7 @@ public class OnlineTests : OnlineTest
         a.WaitFor("PlayerExitGame", 20);
         Assert.DoesNotContain("Skull_BLUE/Username", a.WaitScreen("Skull_GREEN/Username", 10));
         int fa = a.Count, fb = b.Count;
-        c = Start("C");
+        c = Start("C", 2f);
         c.WaitFor("Message: Connecting to last room...", 30);
         c.WaitScreen("PlayCanvas/Exit", 20);
         DateTime end = DateTime.UtcNow.AddSeconds(60);
