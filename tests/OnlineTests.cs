@@ -141,7 +141,8 @@ public class OnlineTests : OnlineTest
         for (int i = 0; i < 4; i++)
         {
             Online(cs[i], null, colors[i], "TEAM_VS_TEAM");
-            cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
+            if (i < 3) // the last one in may see the board at once
+                cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
         }
         foreach (Client c in cs)
             c.WaitScreen("Skull_BLUE/Username", 40);
