@@ -118,12 +118,21 @@ public class OnlineTests : OnlineTest
             Answer(b);
             Thread.Sleep(300);
         }
-        // the rejoined client follows the turns from the synced game, its board restored
-        Assert.Equal(a.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")), c.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")));
-        string sa = a.Screen(), sc = c.Screen();
-        foreach (string color in new[] { "RED", "GREEN" })
-            Assert.Equal(Client.TextAt(sa, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"), Client.TextAt(sc, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
-        Assert.Equal(Client.TextAt(sa, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"), Client.TextAt(sc, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"));
+        // the rejoined client follows the turns from the synced game, its board restored (read again while a
+        // move is still showing on one of the two)
+        string Board(Client x)
+        {
+            string s = x.Screen();
+            return x.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")) + " " + Client.TextAt(s, "PlayCanvas/SkullWidgets/Skull_GREEN/Username") + " "
+                + string.Join(" ", new[] { "RED", "GREEN" }.Select(color => Client.TextAt(s, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount")));
+        }
+        string ba = Board(a), bc = Board(c);
+        for (DateTime until = DateTime.UtcNow.AddSeconds(15); ba != bc && DateTime.UtcNow < until; Thread.Sleep(500))
+        {
+            ba = Board(a);
+            bc = Board(c);
+        }
+        Assert.Equal(ba, bc);
         Assert.False(c.Has("Exception"), c.Tail(40));
         a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
         Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
