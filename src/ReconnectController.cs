@@ -136,6 +136,9 @@ public class ReconnectController : MonoBehaviour
 
             // Called after every field is set, so placement uses the restored values.
             player.SetPlayerOnReconnect();
+            // A player the others have marked out is off the board here too, as PlayerExitGame leaves it.
+            if (!player.isActive)
+                LorvoNex.Player.OnRemovePlayerFromTile(player.PlayerLevelObject.obj);
 
             if (player.userId == UserProfileModel.instance.user_id)
                 gameModel.myPlayerColor = player.playerColor;
