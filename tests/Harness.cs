@@ -41,10 +41,7 @@ public abstract class GameTest : IDisposable
     {
         folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FreePort();
         url = "http://127.0.0.1:" + port + "/";
         api = new Servers.ApiServer(port, Path.Combine(folder, "users.json"));
         api.Start();
@@ -57,6 +54,16 @@ public abstract class GameTest : IDisposable
         StandInStore.AnswerPaid = false;
         FB.LogOut();
         lock (exceptions) exceptions.Clear();
+    }
+
+    /// <summary>A port on 127.0.0.1 that nothing listens on now, for a server stand-in.</summary>
+    internal static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     public void Dispose()

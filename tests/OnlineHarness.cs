@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
@@ -24,10 +22,7 @@ public abstract class OnlineTest : IDisposable
         Directory.CreateDirectory(folder);
         if (users != null)
             File.WriteAllText(Path.Combine(folder, "users.json"), users);
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        apiPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        apiPort = GameTest.FreePort();
         api = new Servers.ApiServer(apiPort, Path.Combine(folder, "users.json"));
         api.Start();
         photon = new Servers.PhotonServer(0);
