@@ -35,7 +35,7 @@ public class GameTests : GameTest
         while (!Shown("PlayCanvas/WinScreen") && !Shown("PlayCanvas/LoseScreen"))
         {
             Assert.True(real.Elapsed.TotalSeconds < 120, "no result after " + Time.time + " s of game time");
-            Engine.Tick(Step);
+            Tick();
         }
         output.WriteLine("result after " + Time.time + " s of game time, " + real.Elapsed.TotalSeconds + " s real");
         // with GAME_SEED 7 the user's seat turns KILLER and wins at base 1

@@ -104,6 +104,15 @@ public abstract class GameTest : IDisposable
             Engine.Tick(Step);
     }
 
+    /// <summary>One frame of simulated time, after any web reply in flight has come (a real frame never outruns the server).</summary>
+    protected static void Tick()
+    {
+        var real = Stopwatch.StartNew();
+        while (Engine.RequestsInFlight > 0 && real.Elapsed.TotalSeconds < 30)
+            Thread.Sleep(1);
+        Engine.Tick(Step);
+    }
+
     /// <summary>Runs frames until the condition holds; real time passes too, for the HTTP replies.</summary>
     protected void RunUntil(Func<bool> condition, string what, float timeout = 20f)
     {

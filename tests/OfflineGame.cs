@@ -55,7 +55,7 @@ public abstract class OfflineGame : GameTest
         {
             if (t > timeout)
                 Assert.Fail("timed out waiting for " + what + " (turn " + (Board != null ? Board.CurrentPlayerTurn : 0) + ")");
-            Engine.Tick(Step);
+            Tick();
         }
     }
 

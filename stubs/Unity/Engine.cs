@@ -30,6 +30,9 @@ namespace UnityEngine
         // Queues work for the main thread (e.g. the end of a web request); runs at the start of the next frame.
         public static void Post(Action action) => mainThread.Enqueue(action);
 
+        // Web requests sent whose reply is not yet queued for the main thread.
+        public static int RequestsInFlight => System.Threading.Volatile.Read(ref WebTransport.inFlight);
+
         public static void Tick(float deltaSeconds)
         {
             while (mainThread.TryDequeue(out var a)) Run(a);

@@ -21,6 +21,7 @@ namespace UnityEngine
     internal static class WebTransport
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+        internal static int inFlight;
 
         internal class Result { public long code; public byte[] body = Array.Empty<byte>(); public string networkError; public string reason; }
 
@@ -50,6 +51,7 @@ namespace UnityEngine
         internal static void Send(string method, string url, byte[] body, string contentType, Action<Result> done)
         {
             Uri target = Resolve(url);
+            System.Threading.Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {
                 var r = new Result();
@@ -73,6 +75,7 @@ namespace UnityEngine
                     catch (Exception ex) { r.networkError = "Cannot connect to destination host (" + ex.Message + ")"; }
                 }
                 Engine.Post(() => done(r));
+                System.Threading.Interlocked.Decrement(ref inFlight);
             });
         }
     }
