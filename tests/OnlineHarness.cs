@@ -44,9 +44,9 @@ public abstract class OnlineTest : IDisposable
     }
 
     // A guest signs in (the first start shows the settings screen, then the login screen).
-    protected Client SignIn(string name, float speed = 4f)
+    protected Client SignIn(string name, float speed = 4f, int seed = 0)
     {
-        Client c = Start(name, speed);
+        Client c = Start(name, speed, seed);
         c.Do("click Canvas/Settings/Buttons/Continue", "click Canvas/Login/Panel/Guest");
         c.WaitScreen("Canvas/MainMenu/Play", 20);
         return c;

@@ -145,18 +145,8 @@ public class OnlineTests : OnlineTest
     [Fact]
     public void TeamGameChatAndBorrowing()
     {
-        Client[] cs = { SignIn("A"), SignIn("B"), SignIn("C"), SignIn("D") };
-        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" };
-        for (int i = 0; i < 4; i++)
-        {
-            Online(cs[i], null, colors[i], "TEAM_VS_TEAM");
-            if (i < 3) // the last one in may see the board at once
-                cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
-        }
-        foreach (Client c in cs)
-            c.WaitScreen("Skull_BLUE/Username", 40);
+        Client[] cs = TeamGame();
         Client a = cs[0], b = cs[1], c3 = cs[2];
-        OpeningRoll(cs);
 
         a.Send("type PlayCanvas/Chat/ChatPanel/Message hello all", "click PlayCanvas/Chat/ChatPanel/Send");
         foreach (Client c in cs)
@@ -172,15 +162,61 @@ public class OnlineTests : OnlineTest
         a.Do("click PlayCanvas/BorrowMoney/Borrow");
         b.Do("type PlayCanvas/LendMoneyView/LendMoneyPanel/Amount 300", "click PlayCanvas/LendMoneyView/LendMoneyPanel/Lend");
         a.WaitScreen("LendResponsePanel/Ok", 20);
-        int bucks(string screen, string color) => int.Parse(Client.TextAt(screen, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
         Thread.Sleep(1000);
         foreach (Client c in cs)
         {
             string screen = c.Screen();
-            Assert.Equal(bucks(before, "RED") + 300, bucks(screen, "RED"));
-            Assert.Equal(bucks(before, "ORANGE") - 300, bucks(screen, "ORANGE"));
+            Assert.Equal(Bucks(before, "RED") + 300, Bucks(screen, "RED"));
+            Assert.Equal(Bucks(before, "ORANGE") - 300, Bucks(screen, "ORANGE"));
             Assert.False(c.Has("Exception"), c.Name + " threw");
         }
+    }
+
+    // Team vs team: whoever lands alone on the team-mate's tile is asked (on its own client only) whether to
+    // attack; attacking takes the attack fee from the team-mate on every client. (The seeds bring this
+    // about within a few turns of always taking the first die; other games get there later.)
+    [Fact]
+    public void TeamMateAttackChoice()
+    {
+        Client[] cs = TeamGame(108);
+        const string attack = "PlayCanvas/AttackTeamPlayerView/ConfirmAttackPanel/Attack";
+        Client mover = null;
+        for (DateTime end = DateTime.UtcNow.AddSeconds(150); mover == null; Thread.Sleep(300))
+        {
+            Assert.True(DateTime.UtcNow < end, "no one met the team-mate:\n" + string.Join("\n", cs.Select(c => c.Tail(20))));
+            mover = cs.FirstOrDefault(c => Answer(c).Contains(attack + "  [button]"));
+        }
+        string before = mover.Screen();
+        string me = new[] { "RED", "ORANGE", "GREEN", "BLUE" }.Single(color => Client.TextAt(before, "PlayCanvas/SkullWidgets/Skull_" + color + "/Username").EndsWith("YOU"));
+        string mate = new[] { "ORANGE", "RED", "BLUE", "GREEN" }[Array.IndexOf(new[] { "RED", "ORANGE", "GREEN", "BLUE" }, me)];
+        foreach (Client c in cs.Where(c => c != mover))
+            Assert.DoesNotContain("ConfirmAttackPanel", c.Screen());
+        mover.Send("click " + attack);
+        string fee(string color, int change) => "Bucks_" + color + "/SkullBucks/Amount  \"" + (Bucks(before, color) + change) + "\"";
+        foreach (Client c in cs)
+        {
+            c.WaitScreen(fee(mate, -300), 20);
+            Assert.Contains(fee(me, 300), c.Screen());
+        }
+    }
+
+    static int Bucks(string screen, string color) => int.Parse(Client.TextAt(screen, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
+
+    // Four players in a team room (RED and ORANGE against GREEN and BLUE) past the opening roll.
+    Client[] TeamGame(int seed = 0)
+    {
+        Client[] cs = new[] { "A", "B", "C", "D" }.Select((name, i) => SignIn(name, 4f, seed == 0 ? 0 : seed + i)).ToArray();
+        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" };
+        for (int i = 0; i < 4; i++)
+        {
+            Online(cs[i], null, colors[i], "TEAM_VS_TEAM");
+            if (i < 3) // the last one in may see the board at once
+                cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
+        }
+        foreach (Client c in cs)
+            c.WaitScreen("Skull_BLUE/Username", 40);
+        OpeningRoll(cs);
+        return cs;
     }
 
     (Client, Client) TwoPlayerGame()
