@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -140,10 +141,9 @@ public class OnlineTests : OnlineTest
     }
 
     // Team vs team (a full-version mode) with four players: chat on the public channel reaches all, on
-    // the team channel only the team-mate; a player borrows from the team-mate, who lends, and the
-    // money moves the same on every client.
+    // the team channel only the team-mate.
     [Fact]
-    public void TeamGameChatAndBorrowing()
+    public void TeamGameChat()
     {
         Client[] cs = TeamGame();
         Client a = cs[0], b = cs[1], c3 = cs[2];
@@ -157,26 +157,17 @@ public class OnlineTests : OnlineTest
         Assert.Contains(": team only", b.WaitScreen("Messages/ChatArea", 10));
         Thread.Sleep(1000);
         Assert.DoesNotContain("team only", c3.Screen());
-
-        string before = a.Screen();
-        a.Do("click PlayCanvas/BorrowMoney/Borrow");
-        b.Do("type PlayCanvas/LendMoneyView/LendMoneyPanel/Amount 300", "click PlayCanvas/LendMoneyView/LendMoneyPanel/Lend");
-        a.WaitScreen("LendResponsePanel/Ok", 20);
-        Thread.Sleep(1000);
         foreach (Client c in cs)
-        {
-            string screen = c.Screen();
-            Assert.Equal(Bucks(before, "RED") + 300, Bucks(screen, "RED"));
-            Assert.Equal(Bucks(before, "ORANGE") - 300, Bucks(screen, "ORANGE"));
             Assert.False(c.Has("Exception"), c.Name + " threw");
-        }
     }
 
     // Team vs team: whoever lands alone on the team-mate's tile is asked (on its own client only) whether to
-    // attack; attacking takes the attack fee from the team-mate on every client. (The seeds bring this
-    // about within a few turns of always taking the first die; other games get there later.)
+    // attack. Here the mover first borrows from the team-mate, who lends all but 100, so the attack fee
+    // (300) is more than it has: its own client offers its real skullybucks, and paying takes the rest
+    // (200) from its wallet on the server while the loan and the fee reach the mover on every client.
+    // (The seeds bring the meeting about within a few turns of always taking the first die.)
     [Fact]
-    public void TeamMateAttackChoice()
+    public void TeamMateAttackChoiceAndTheWallet()
     {
         Client[] cs = TeamGame(108);
         const string attack = "PlayCanvas/AttackTeamPlayerView/ConfirmAttackPanel/Attack";
@@ -186,18 +177,28 @@ public class OnlineTests : OnlineTest
             Assert.True(DateTime.UtcNow < end, "no one met the team-mate:\n" + string.Join("\n", cs.Select(c => c.Tail(20))));
             mover = cs.FirstOrDefault(c => Answer(c).Contains(attack + "  [button]"));
         }
+        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" }; // A, B, C, D
         string before = mover.Screen();
-        string me = new[] { "RED", "ORANGE", "GREEN", "BLUE" }.Single(color => Client.TextAt(before, "PlayCanvas/SkullWidgets/Skull_" + color + "/Username").EndsWith("YOU"));
-        string mate = new[] { "ORANGE", "RED", "BLUE", "GREEN" }[Array.IndexOf(new[] { "RED", "ORANGE", "GREEN", "BLUE" }, me)];
+        string me = colors[Array.IndexOf(cs, mover)], mate = colors[Array.IndexOf(cs, mover) ^ 1];
+        Client lender = cs[Array.IndexOf(cs, mover) ^ 1];
         foreach (Client c in cs.Where(c => c != mover))
             Assert.DoesNotContain("ConfirmAttackPanel", c.Screen());
+        int lent = Bucks(before, mate) - 100;
+        mover.Send("click PlayCanvas/BorrowMoney/Borrow");
+        lender.Do("type PlayCanvas/LendMoneyView/LendMoneyPanel/Amount " + lent, "click PlayCanvas/LendMoneyView/LendMoneyPanel/Lend");
+        mover.WaitScreen("LendResponsePanel/Ok", 20);
         mover.Send("click " + attack);
-        string fee(string color, int change) => "Bucks_" + color + "/SkullBucks/Amount  \"" + (Bucks(before, color) + change) + "\"";
+        lender.Do("click PlayCanvas/RealWalletView/ConfirmWalletPanel/Use");
+        string bucks(string color, int amount) => "Bucks_" + color + "/SkullBucks/Amount  \"" + amount + "\"";
         foreach (Client c in cs)
         {
-            c.WaitScreen(fee(mate, -300), 20);
-            Assert.Contains(fee(me, 300), c.Screen());
+            c.WaitScreen(bucks(mate, 0), 20);
+            Assert.Contains(bucks(me, Bucks(before, me) + lent + 300), c.Screen());
+            Assert.False(c.Has("Exception"), c.Name + " threw");
         }
+        lender.WaitScreen("RealWalletView/RealSkullybucks  \"4800\"", 10);
+        for (DateTime end = DateTime.UtcNow.AddSeconds(10); !Regex.IsMatch(File.ReadAllText(Path.Combine(folder, "users.json")), "\"skullybucks\": *4800"); Thread.Sleep(300))
+            Assert.True(DateTime.UtcNow < end, "the wallet was not saved on the server");
     }
 
     static int Bucks(string screen, string color) => int.Parse(Client.TextAt(screen, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
