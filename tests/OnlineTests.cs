@@ -177,10 +177,10 @@ public class OnlineTests : OnlineTest
             Assert.True(DateTime.UtcNow < end, "no one met the team-mate:\n" + string.Join("\n", cs.Select(c => c.Tail(20))));
             mover = cs.FirstOrDefault(c => Answer(c).Contains(attack + "  [button]"));
         }
-        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" }; // A, B, C, D
         string before = mover.Screen();
-        string me = colors[Array.IndexOf(cs, mover)], mate = colors[Array.IndexOf(cs, mover) ^ 1];
-        Client lender = cs[Array.IndexOf(cs, mover) ^ 1];
+        int seat = Array.IndexOf(cs, mover);
+        string me = teamColors[seat], mate = teamColors[seat ^ 1];
+        Client lender = cs[seat ^ 1];
         foreach (Client c in cs.Where(c => c != mover))
             Assert.DoesNotContain("ConfirmAttackPanel", c.Screen());
         int lent = Bucks(before, mate) - 100;
@@ -203,14 +203,16 @@ public class OnlineTests : OnlineTest
 
     static int Bucks(string screen, string color) => int.Parse(Client.TextAt(screen, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount"));
 
+    // The colours of A, B, C and D in a team game: a team-mate's index differs in the last bit.
+    static readonly string[] teamColors = { "RED", "ORANGE", "GREEN", "BLUE" };
+
     // Four players in a team room (RED and ORANGE against GREEN and BLUE) past the opening roll.
     Client[] TeamGame(int seed = 0)
     {
         Client[] cs = new[] { "A", "B", "C", "D" }.Select((name, i) => SignIn(name, 4f, seed == 0 ? 0 : seed + i)).ToArray();
-        string[] colors = { "RED", "ORANGE", "GREEN", "BLUE" };
         for (int i = 0; i < 4; i++)
         {
-            Online(cs[i], null, colors[i], "TEAM_VS_TEAM");
+            Online(cs[i], null, teamColors[i], "TEAM_VS_TEAM");
             if (i < 3) // the last one in may see the board at once
                 cs[i].WaitScreen("Waiting for players : " + (i + 1) + "/4", 20);
         }
