@@ -189,9 +189,13 @@ public class GameController : GameHelper
 
 		SceneManager.LoadScene("Play", LoadSceneMode.Additive);
 
-		// Rejoining players wait for sync data instead of acknowledging the start.
+		// Rejoining players wait for sync data instead of acknowledging the start. Until it comes they
+		// have no tile task of the turn under way, so they answer its resent ack as done.
 		if (data == null)
+		{
+			isTileTaskCompleted = true;
 			return;
+		}
 
 		if (!UserProfileModel.instance.FromRejoinRoom)
 		{

@@ -199,6 +199,7 @@ public class PhotonController : PhotonControllerHelper
 
     private FindRoomScenarios roomScenarios;
     private int reconnectTriesCnt = 0;
+    private string lastAckScenario;
 
     /// <summary>
     /// On play button clicking start connecting phton & finding the proper room based on mode & scenario
@@ -528,6 +529,7 @@ public class PhotonController : PhotonControllerHelper
 
     private void StartRoomAckTimer(string ackScenario)
     {
+        lastAckScenario = ackScenario;
         if(PhotonNetwork.IsMasterClient)
         {
             model.SetPhotonRoomProperty("isRoomAckTimerOn", "1");
@@ -546,7 +548,9 @@ public class PhotonController : PhotonControllerHelper
 
     private void WaitAndCheckAckTimerActive(object data)
     {
-        if (!PhotonNetwork.IsConnected) return;
+        // A newer ack round ends the watch of an older one, so a client that becomes master starts
+        // the clock for the round under way.
+        if (!PhotonNetwork.IsConnected || (string)data != lastAckScenario) return;
         object isRoomAckTimerOn = model.GetRoomProperty("isRoomAckTimerOn");
         if (isRoomAckTimerOn == null || (string)isRoomAckTimerOn != "1")
             StartRoomAckTimer((string)data);

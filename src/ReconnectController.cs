@@ -171,7 +171,10 @@ public class ReconnectController : MonoBehaviour
 
     void OldPlayerReconnected_MasterClient(Player newPlayer)
     {
-        // The master marks the returning player and passes on the current turn.
+        // A game already over takes no one back.
+        if (BoardData.instance.IsGameOver())
+            return;
+        // Every client marks the returning player; the master passes on the current turn.
         OnSetPlayerConnected(newPlayer, false);
         OnCurrentPlayerJoinedRoom(newPlayer, BoardData.instance.CurrentPlayerTurn);
     }

@@ -80,9 +80,11 @@ public class RoomController : UnityEngine.MonoBehaviour
         //otherwise
         OnJoinRoomSuccess();
         Utils.ShowLoading(false);
-        // A player coming back to a stored room waits for the game's sync data instead.
+        // A player coming back to a stored room takes the room's game details (a restarted client knows
+        // none) and waits for the game's sync data instead.
         if (model.FromRejoinRoom)
         {
+            OnSetFriendsRoomDetails();
             OnRejoinRoom(userExists);
             return;
         }
@@ -139,7 +141,7 @@ public class RoomController : UnityEngine.MonoBehaviour
         }
 
         //game started and someone joined(rejoin)
-        if (GameModel.instance.isGameOn && PhotonNetwork.IsMasterClient)
+        if (GameModel.instance.isGameOn)
         {
             //match userId to know the new player
             bool isUserExists = model.UserExistsInRoom(newPlayer.CustomProperties["userId"].ToString());
@@ -147,7 +149,7 @@ public class RoomController : UnityEngine.MonoBehaviour
             {
                 OnOldPlayerReconnected(newPlayer);
             }
-            else
+            else if (PhotonNetwork.IsMasterClient)
             {
                 //when new user tries to connect - kick him out
                 PhotonNetwork.CloseConnection(newPlayer);

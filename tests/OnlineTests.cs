@@ -39,7 +39,8 @@ public class OnlineTests : OnlineTest
     }
 
     // Friends room: one creates it and reads its code in the waiting room, a friend joins with the code,
-    // and a wrong code is refused.
+    // and a wrong code is refused. The creator (the master client) leaves during its opening roll: the
+    // friend wins.
     [Fact]
     public void FriendsRoomByCode()
     {
@@ -53,6 +54,10 @@ public class OnlineTests : OnlineTest
         c.WaitFor("Message: Error joining friends room. Try Again!", 20);
         Assert.Contains("Skull_BLUE/Username  \"YOU\"", b.WaitScreen("Skull_RED/Username", 30));
         Assert.Contains("Skull_RED/Username  \"YOU\"", a.WaitScreen("Skull_BLUE/Username", 30));
+        a.WaitScreen("RollDicePanel/RollDice  [button]", 30);
+        a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
+        a.WaitScreen("LoseScreen/Home", 20);
+        b.WaitScreen("WinScreen/Home", 30);
     }
 
     // A game between people: both reach the board, the opening roll resolves the same on both, the
@@ -88,9 +93,10 @@ public class OnlineTests : OnlineTest
         PlayTurn(a, b);
     }
 
-    // Three play; one drops out (its process dies): the others go on without it. It starts again, signs
-    // in by itself and rejoins the stored room, and the board comes back from the sync data. Then one
-    // leaves by the exit button and loses, and the last one wins.
+    // Three play; after some turns one drops out (its process dies) during another's turn: the others go
+    // on without it. After a pause it starts again, signs in by itself and rejoins the stored room: the
+    // others take it back, its board comes back from the sync data, and it follows and plays the turns
+    // again. Then two leave by the exit button and lose, and the last one wins.
     [Fact]
     public void DisconnectRejoinAndLeave()
     {
@@ -104,28 +110,52 @@ public class OnlineTests : OnlineTest
         foreach (Client x in new[] { a, b, c })
             x.WaitScreen("Skull_BLUE/Username", 40);
         OpeningRoll(a, b, c);
+        // some turns, then c drops while another may roll
+        const string roll = "RollDicePanel/RollDice  [button]";
+        int from = a.Count;
+        for (DateTime end = DateTime.UtcNow.AddSeconds(120); ; Thread.Sleep(300))
+        {
+            Assert.True(DateTime.UtcNow < end, "no turns:\n" + a.Tail(30));
+            bool mine = Answer(c).Contains(roll), others = (Answer(a) + Answer(b)).Contains(roll);
+            if (others && !mine && a.Lines(from).Count(l => l.StartsWith("model.CurrentPlayerTurn")) >= 3)
+                break;
+        }
+        string blue = Client.TextAt(a.Screen(), "PlayCanvas/SkullWidgets/Skull_BLUE/Username");
         c.Kill();
         a.WaitFor("PlayerExitGame", 20);
         Assert.DoesNotContain("Skull_BLUE/Username", a.WaitScreen("Skull_GREEN/Username", 10));
-        int fa = a.Count, fb = b.Count;
-        c = Start("C", 2f);
-        c.WaitFor("Message: Connecting to last room...", 30);
-        c.WaitScreen("PlayCanvas/Exit", 20);
-        DateTime end = DateTime.UtcNow.AddSeconds(60);
-        while (!a.Has("> click PlayCanvas/SelectDiceView", fa) || !b.Has("> click PlayCanvas/SelectDiceView", fb))
+        // after a pause, b is held while a move shows (its dice already thrown, b's acknowledgement not yet
+        // sent) and c comes back, so that c is in the room for the acknowledgement of a move it has not seen
+        for (DateTime pause = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < pause || !b.Screen().Contains(roll); Thread.Sleep(300))
         {
-            Assert.True(DateTime.UtcNow < end, "A and B did not go on:\n" + a.Tail(30) + "\n" + b.Tail(30));
             Answer(a);
             Answer(b);
-            Thread.Sleep(300);
         }
-        // the rejoined client follows the turns from the synced game, its board restored (read again while a
-        // move is still showing on one of the two)
+        int moving = a.Count;
+        for (DateTime end = DateTime.UtcNow.AddSeconds(60); !a.Lines(moving).Contains("True"); Thread.Sleep(300)) // a's IsValidMove
+        {
+            Assert.True(DateTime.UtcNow < end, "no move:\n" + b.Tail(30));
+            Answer(b);
+            Answer(a);
+        }
+        b.Signal("STOP");
+        c = Start("C", 2f);
+        c.WaitFor("Message: Connecting to last room...", 30);
+        b.Signal("CONT");
+        // the others never wait long for it: within a few turns it is asked to roll again
+        for (DateTime end = DateTime.UtcNow.AddSeconds(120); !Answer(c).Contains(roll); Thread.Sleep(300))
+        {
+            Assert.True(DateTime.UtcNow < end, "C did not play again:\n" + a.Tail(30) + "\n" + c.Tail(30));
+            Answer(a);
+            Answer(b);
+        }
+        // its board as the others see it (read again while a move is still showing on one of them)
         string Board(Client x)
         {
             string s = x.Screen();
             return x.Lines().Last(l => l.StartsWith("model.CurrentPlayerTurn")) + " " + Client.TextAt(s, "PlayCanvas/SkullWidgets/Skull_GREEN/Username") + " "
-                + string.Join(" ", new[] { "RED", "GREEN" }.Select(color => Client.TextAt(s, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount")));
+                + string.Join(" ", new[] { "RED", "GREEN", "BLUE" }.Select(color => Client.TextAt(s, "PlayCanvas/BucksBoard/Bucks_" + color + "/SkullBucks/Amount")))
+                + " pause " + s.Contains("PlayCanvas/Pause/PauseButton"); // an online game has none
         }
         string ba = Board(a), bc = Board(c);
         for (DateTime until = DateTime.UtcNow.AddSeconds(15); ba != bc && DateTime.UtcNow < until; Thread.Sleep(500))
@@ -134,9 +164,13 @@ public class OnlineTests : OnlineTest
             bc = Board(c);
         }
         Assert.Equal(ba, bc);
+        Assert.Equal(blue, Client.TextAt(a.Screen(), "PlayCanvas/SkullWidgets/Skull_BLUE/Username"));
         Assert.False(c.Has("Exception"), c.Tail(40));
-        a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
-        Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
+        foreach (Client x in new[] { a, c })
+        {
+            x.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
+            Assert.Contains("Player left the game", x.WaitScreen("LoseScreen/Home", 20));
+        }
         b.WaitScreen("WinScreen/Home", 30);
     }
 

@@ -1119,7 +1119,14 @@ namespace LorvoNex
         {
             if (int.Parse(_photonPlayer.CustomProperties["userId"].ToString()) == userId)
             {
-                PlayerExitGame(userId, myTurnId, playerController.CurrentTurn, "Player disconnected from server");
+                if (status)
+                    PlayerExitGame(userId, myTurnId, playerController.CurrentTurn, "Player disconnected from server");
+                else
+                {
+                    // Back in the room: in play again, on the tile it left.
+                    ActivatePlayer(playerColor.ToString());
+                    SetPlayerOnReconnect();
+                }
             }
         }
 
