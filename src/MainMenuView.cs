@@ -19,6 +19,7 @@ public class MainMenuView : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        fbShare.onClick.AddListener(FacebookButtonClicked);
     }
 
     void OnEnable()

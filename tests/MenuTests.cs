@@ -220,6 +220,15 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void FacebookShare_AnswersWithTheGamesMessage()
+    {
+        LoggedIn();
+        Frames(1); // the menu's first frame (its Start), before a touch can come
+        Click(Menu + "FacebookShare");
+        Assert.Equal("Login with facebook to play with friends and share posts.", Message);
+    }
+
+    [Fact]
     public void OpenLinkAndInstructions()
     {
         LoggedIn();
