@@ -182,22 +182,23 @@ public class AccountTests : GameTest
     [Fact]
     public void LegacyFacebookLoginManager_LogInRestoreLogOut()
     {
+        const string Legacy = "Canvas/FacebookLogin/";
         Set("GAME_FB_IDENTITY", "fb5;Leg Acy;leg@example.com");
+        Set("GAME_NETWORK", "NotReachable");
         Start();
-        Component<FacebookLoginManager>().LoginUsingFacebook();
-        RunUntil(() => Component<FacebookLoginManager>().UserName.text == "Leg Acy", "the Graph profile");
-        RunUntil(() => !Component<FacebookLoginManager>().LoadingScreen.activeSelf && Component<FacebookLoginManager>().FbProfilePic.sprite.name == "ProfilePic", "the picture");
+        Click(Legacy + "LoginScreen/Facebook");
+        RunUntil(() => !Shown(Legacy + "LoginScreen") && Text(Legacy + "SettingScreen/UserName") == "Leg Acy", "the Graph profile");
+        Assert.Equal("ProfilePic", Find(Legacy + "SettingScreen/FbProfilePic").GetComponent<UnityEngine.UI.Image>().sprite.name);
         Assert.Equal("Facebook", PlayerPrefs.GetString("LoggedType"));
 
-        FacebookLoginManager first = Component<FacebookLoginManager>();
+        Set("GAME_NETWORK", null);
         Start();
-        FacebookLoginManager restored = Component<FacebookLoginManager>();
-        Assert.NotSame(first, restored);
-        RunUntil(() => restored.UserName.text == "Leg Acy" && !restored.LoadingScreen.activeSelf, "the restored profile");
+        Assert.Equal("", Text(Legacy + "SettingScreen/UserName"));
+        RunUntil(() => Text(Legacy + "SettingScreen/UserName") == "Leg Acy" && !Shown(Legacy + "LoadingScreen"), "the restored profile");
 
-        restored.LogoutFacebook();
+        Click(Legacy + "SettingScreen/Logout");
         Assert.False(FB.IsLoggedIn);
-        Assert.True(restored.LoginScreen.activeSelf);
+        Assert.True(Shown(Legacy + "LoginScreen"));
         Assert.False(PlayerPrefs.HasKey("LoggedType"));
     }
 }

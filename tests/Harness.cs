@@ -27,7 +27,7 @@ public abstract class GameTest : IDisposable
     static readonly HttpClient http = new HttpClient();
     static readonly List<string> exceptions = new List<string>();
     static readonly string[] settings = { "GAME_API_URL", "GAME_PREFS_DIR", "GAME_DEVICE_ID", "GAME_SEED", "GAME_PLATFORM",
-        "GAME_FB_IDENTITY", "GAME_APPLE_IDENTITY", "GAME_HOST_MAP" };
+        "GAME_FB_IDENTITY", "GAME_APPLE_IDENTITY", "GAME_HOST_MAP", "GAME_NETWORK" };
 
     static GameTest()
     {

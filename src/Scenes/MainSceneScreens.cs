@@ -96,7 +96,7 @@ public static partial class MainScene
         Nav("Back", reset.transform, "Back", "Login");
     }
 
-    // The legacy Facebook login manager with its own small panels (shown only by it).
+    // The legacy Facebook login manager with its own small panels (shown only by it, but for its setting screen, which it only ever hides).
     static void LegacyFacebookLogin()
     {
         FacebookLoginManager fb = facebookLoginManager;
@@ -119,7 +119,6 @@ public static partial class MainScene
         fb.infoText = Label("infoText", root, "");
         fb.resultinfo = Label("resultinfo", fb.LoadingScreen.transform, "");
         fb.LoginScreen.SetActive(false);
-        fb.SettingScreen.SetActive(false);
         fb.LoadingScreen.SetActive(false);
     }
 

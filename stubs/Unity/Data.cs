@@ -17,7 +17,9 @@ namespace UnityEngine
         // GAME_PLATFORM names a RuntimePlatform; the default is a desktop Linux player.
         public static RuntimePlatform platform =>
             Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), true, out RuntimePlatform p) ? p : RuntimePlatform.LinuxPlayer;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        // GAME_NETWORK names a NetworkReachability (e.g. NotReachable); the default is a local network.
+        public static NetworkReachability internetReachability =>
+            Enum.TryParse(Environment.GetEnvironmentVariable("GAME_NETWORK"), true, out NetworkReachability r) ? r : NetworkReachability.ReachableViaLocalAreaNetwork;
         // The last URL opened, for tests.
         public static string lastOpenedURL { get; private set; }
         public static void OpenURL(string url)
