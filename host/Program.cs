@@ -167,6 +167,8 @@ public static class Program
             what = "[input] \"" + input.text + "\"";
         else if (!string.IsNullOrEmpty(TextOf(t)))
             what = "\"" + Flat(TextOf(t)) + "\"";
+        else if (t.GetComponent<Image>() is Image img && img.overrideSprite != null && img.overrideSprite.name != t.name) // the scene names its sprites after their images
+            what = "[image " + img.overrideSprite.name + "]";
         if (what != null)
             sb.Append(PathOf(t)).Append("  ").Append(what).Append('\n');
         for (int i = 0; i < t.childCount; i++)
