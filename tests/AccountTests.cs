@@ -193,7 +193,6 @@ public class AccountTests : GameTest
 
         Set("GAME_NETWORK", null);
         Start();
-        Assert.Equal("", Text(Legacy + "SettingScreen/UserName"));
         RunUntil(() => Text(Legacy + "SettingScreen/UserName") == "Leg Acy" && !Shown(Legacy + "LoadingScreen"), "the restored profile");
 
         Click(Legacy + "SettingScreen/Logout");

@@ -22,6 +22,9 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
         internal static int inFlight;
+        // The exchanges go out one after another, in the order the game makes them, so two saves made in
+        // one frame reach the server in that order.
+        static Task last = Task.CompletedTask;
 
         internal class Result { public long code; public byte[] body = Array.Empty<byte>(); public string networkError; public string reason; }
 
@@ -52,7 +55,7 @@ namespace UnityEngine
         {
             Uri target = Resolve(url);
             System.Threading.Interlocked.Increment(ref inFlight);
-            Task.Run(async () =>
+            lock (client) last = last.ContinueWith(async _ =>
             {
                 var r = new Result();
                 if (target == null) r.networkError = "Cannot resolve destination host";
@@ -76,7 +79,7 @@ namespace UnityEngine
                 }
                 Engine.Post(() => done(r));
                 System.Threading.Interlocked.Decrement(ref inFlight);
-            });
+            }, TaskScheduler.Default).Unwrap();
         }
     }
 
