@@ -251,6 +251,7 @@ public static class Program
             return;
         }
         input.text = text;
+        input.onEndEdit.Invoke(input.text); // a person's typing ends with the field's end-edit
     }
 
     static void ToggleAt(string path)

@@ -278,8 +278,16 @@ public class PhotonRPCController : MonoBehaviourPun
     [PunRPC]
     void PassTurnRPC(string syncData) { OnPassTurnToNextPlayer?.Invoke(syncData); }
 
+    /// <summary>
+    /// The game is over: the master records the players still in play, so a returner to the finished
+    /// game is no longer admitted.
+    /// </summary>
     [PunRPC]
-    void GameOverRPC(string message) { OnGameOver?.Invoke(message); }
+    void GameOverRPC(string message)
+    {
+        OnGameOver?.Invoke(message);
+        OnSetActivePlayersRoomProperty?.Invoke();
+    }
 
     [PunRPC]
     void FTCompletedRPC(int winnerTurn) { ONFTCompleted?.Invoke(winnerTurn); }

@@ -74,6 +74,12 @@ public class RoomController : UnityEngine.MonoBehaviour
 
         if (isGameOn && !userExists)
         {
+            // A returner the room no longer lists drops its stored room as it is disconnected.
+            if (model.FromRejoinRoom)
+            {
+                OnRejoinRoom(false);
+                return;
+            }
             PhotonNetwork.Disconnect();
             return;
         }

@@ -186,6 +186,11 @@ public class AccountTests : GameTest
         Set("GAME_FB_IDENTITY", "fb5;Leg Acy;leg@example.com");
         Set("GAME_NETWORK", "NotReachable");
         Start();
+        // the Go button shows while a name is typed and hides when the name field ends empty
+        Type(Legacy + "LoginScreen/userName", "Bob");
+        Assert.True(Shown(Legacy + "LoginScreen/Go"));
+        Type(Legacy + "LoginScreen/userName", "");
+        Assert.False(Shown(Legacy + "LoginScreen/Go"));
         Click(Legacy + "LoginScreen/Facebook");
         RunUntil(() => !Shown(Legacy + "LoginScreen") && Text(Legacy + "SettingScreen/UserName") == "Leg Acy", "the Graph profile");
         Assert.Equal("ProfilePic", Find(Legacy + "SettingScreen/FbProfilePic").GetComponent<UnityEngine.UI.Image>().sprite.name);

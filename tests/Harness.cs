@@ -176,7 +176,9 @@ public abstract class GameTest : IDisposable
 
     protected void Type(string path, string text)
     {
-        Active(path).GetComponent<InputField>().text = text;
+        InputField input = Active(path).GetComponent<InputField>();
+        input.text = text;
+        input.onEndEdit.Invoke(input.text);
     }
 
     protected static string Text(string path)

@@ -30,8 +30,12 @@ public class OnlineTests : OnlineTest
         Assert.Equal("YOU", Client.TextAt(screen, "PlayCanvas/SkullWidgets/Skull_GREEN/Username"));
 
         d.WaitFor("Message: Your color has changed to :  RED", 20);
-        Assert.Contains("Starting game with 2 players...", c.WaitScreen("Starting game with", 45));
-        Assert.Contains("Skull_BLUE/Username  \"YOU\"", c.WaitScreen("Skull_RED/Username", 30));
+        // the two in the 4-seat room start together when the countdown ends, with no seat for anyone else
+        c.WaitScreen("Waiting for players : 2/4", 20);
+        screen = c.WaitScreen("Skull_RED/Username", 75);
+        Assert.Contains("Skull_BLUE/Username  \"YOU\"", screen);
+        Assert.DoesNotContain("Skull_GREEN/Username", screen);
+        Assert.DoesNotContain("Skull_ORANGE/Username", screen);
         Assert.Contains("Skull_RED/Username  \"YOU\"", d.WaitScreen("Skull_BLUE/Username", 30));
 
         e.WaitFor("Message: Time Expired! Opponents not available.", 20);
@@ -96,7 +100,8 @@ public class OnlineTests : OnlineTest
     // Three play; after some turns one drops out (its process dies) during another's turn: the others go
     // on without it. After a pause it starts again, signs in by itself and rejoins the stored room: the
     // others take it back, its board comes back from the sync data, and it follows and plays the turns
-    // again. Then two leave by the exit button and lose, and the last one wins.
+    // again. Then one leaves by the exit button and loses, and one drops: the last one wins, and the dropped
+    // one, back after that, starts a new game.
     [Fact]
     public void DisconnectRejoinAndLeave()
     {
@@ -166,12 +171,17 @@ public class OnlineTests : OnlineTest
         Assert.Equal(ba, bc);
         Assert.Equal(blue, Client.TextAt(a.Screen(), "PlayCanvas/SkullWidgets/Skull_BLUE/Username"));
         Assert.False(c.Has("Exception"), c.Tail(40));
-        foreach (Client x in new[] { a, c })
-        {
-            x.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
-            Assert.Contains("Player left the game", x.WaitScreen("LoseScreen/Home", 20));
-        }
+        a.Do("click PlayCanvas/Exit", "click PlayCanvas/MessageBox(Clone)/ok");
+        Assert.Contains("Player left the game", a.WaitScreen("LoseScreen/Home", 20));
+        // c drops again and comes back once b has won: it is not taken into the finished game, and its
+        // next Play starts a new one
+        c.Kill();
         b.WaitScreen("WinScreen/Home", 30);
+        c = Start("C", 2f);
+        c.WaitScreen("Canvas/MainMenu/Play", 30);
+        Online(c, "2", "RED");
+        c.WaitScreen("Waiting for players : 1/2", 30);
+        Assert.False(c.Has("Connecting to last room"), c.Tail(40));
     }
 
     // Team vs team (a full-version mode) with four players: chat on the public channel reaches all, on

@@ -241,9 +241,9 @@ namespace Photon.Pun
                 return;
             conn.Close();
             conn = null;
-            CleanupRoom();
             state = State.Disconnected;
-            deferred.Enqueue(() => Raise(t => t.OnDisconnected(DisconnectCause.DisconnectByClientLogic)));
+            // The room stays readable (though no longer "in room") until the disconnect is reported.
+            deferred.Enqueue(() => { CleanupRoom(); Raise(t => t.OnDisconnected(DisconnectCause.DisconnectByClientLogic)); });
         }
 
         public static bool JoinLobby()
