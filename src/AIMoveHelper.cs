@@ -112,8 +112,8 @@ public class AIMoveHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// While DiceHitPlayer returns false, both flags are false, so the last branch runs and dice2
-    /// is chosen. For example, 2 and 4 give 4, and 4 and 2 give 2.
+    /// While DiceHitPlayer returns false, both flags are false, so the last branch runs and the
+    /// larger die is chosen. For example, 2 and 4 give 4, and 4 and 2 give 4.
     /// </summary>
     int GetMoveValueForNumbers(int dice1, int dice2)
     {
@@ -130,11 +130,11 @@ public class AIMoveHelper : MonoBehaviour
         }
         else if (!Both_Dice_No_Hit_Player)
         {
-            moveValue = Mathf.Max(dice1, dice2);
+            moveValue = Dice1_Hit_Player ? dice1 : dice2;
         }
         else
         {
-            moveValue = Dice1_Hit_Player ? dice1 : dice2;
+            moveValue = Mathf.Max(dice1, dice2);
         }
 
         return moveValue;

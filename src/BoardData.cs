@@ -510,7 +510,7 @@ public class BoardData : MonoBehaviour {
       if (num > -1) {
         switch (indexs.Count) {
           case 2:
-            currentIndex = indexs[1] - 1;
+            currentIndex = indexs[1 - num] - 1;
             break;
           case 4:
             currentIndex = indexs[(4 - num) - 1] - 1;

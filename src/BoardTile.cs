@@ -401,10 +401,11 @@ public class BoardTile : MonoBehaviour
                 {
                     oponentPlayers = new List<PlayerObj>();
                     // Opponents are every piece except the last one listed, which assumes the
-                    // attacker was added last.
+                    // attacker was added last; a team-mate beside an enemy is not one.
                     for (int i = 0; i < playerObjLst.Count - 1; i++)
                     {
-                        oponentPlayers.Add(playerObjLst[i]);
+                        if (IsOpponent(playerObj, playerObjLst[i]))
+                            oponentPlayers.Add(playerObjLst[i]);
                     }
                     PerformAttack(playerObj, attackingPlayerTurn, attackStartedTileIndex);                
                 }
@@ -449,6 +450,15 @@ public class BoardTile : MonoBehaviour
     }
 
     /// <summary>
+    /// Where an enemy stands on the tile, only enemies are attacked; the team-mate attack (no enemy
+    /// here) takes every other piece.
+    /// </summary>
+    bool IsOpponent(PlayerObj attacker, PlayerObj other)
+    {
+        return !PlayerNotInTeam(attacker) || GameModel.instance.gameType == Config.GameType.VS_PLAYER || other.myPlayer.teamId != attacker.myPlayer.teamId;
+    }
+
+    /// <summary>
     /// The 1 second pause lets the move finish before the attack expressions start.
     /// </summary>
     void WaitAndCheckForAttack(PlayerObj playerObj)
@@ -465,7 +475,8 @@ public class BoardTile : MonoBehaviour
         oponentPlayers = new List<PlayerObj>();
         for (int i = 0; i < playerObjLst.Count - 1; i++)
         {
-            oponentPlayers.Add(playerObjLst[i]);
+            if (IsOpponent(playerObj, playerObjLst[i]))
+                oponentPlayers.Add(playerObjLst[i]);
         }
 
         attackExpressionsTween = DOTween.Sequence();
@@ -488,8 +499,8 @@ public class BoardTile : MonoBehaviour
 
         if (attackingObj.myPlayer.myTurnId == BoardData.instance.CurrentPlayerTurn)
         {           
-           // The mover's tile is emptied so the attacked pieces can be moved off.
-           playerObjLst.Clear();
+           // The attacker and the attacked pieces leave the mover's tile; a team-mate stays on it.
+           playerObjLst.RemoveAll(x => x == attackingObj || oponentPlayers.Contains(x));
         }
 
         atcCount = 0;

@@ -126,5 +126,6 @@ public class CoroutineWorker : MonoBehaviour
         {
             OnCoroutineCompleted(www.text);
         }
+        www.Dispose();
     }
 }

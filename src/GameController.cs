@@ -248,7 +248,7 @@ public class GameController : GameHelper
 	{
 		// Acks arrive as a comma-separated list of user ids, with empty entries dropped. For
 		// example, "12,34," counts as 2. Repeated ids each count.
-		int playerAckCount = playerAckUserId.ToString().Split(",".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries).Length;
+		int playerAckCount = (playerAckUserId ?? "").ToString().Split(",".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries).Length;
 		int requiredPlayers = model.NumberOfRealPlayers;
 		// All room members must ack when online, or for the first two start checks. Otherwise only
 		// the model's real-player count is required.

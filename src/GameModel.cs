@@ -128,7 +128,7 @@ public class GameModel : MonoBehaviour
         _deck.AddRange(cards);
         for (int i = 0; i < _deck.Count; i++)
         {
-            var rand = UnityEngine.Random.Range(0, _deck.Count);
+            var rand = UnityEngine.Random.Range(i, _deck.Count);
             var obj = _deck[i];
             _deck[i] = _deck[rand];
             _deck[rand] = obj;

@@ -322,6 +322,8 @@ public class PhotonController : PhotonControllerHelper
     /// </summary>
     private void FindProperRoom()
     {
+        // The lobby is reached, so a later failed connect gets its retry again.
+        reconnectTriesCnt = 0;
         roomScenarios = model.FindProperRoom();
         switch (roomScenarios)
         {

@@ -124,6 +124,7 @@ public class RegisterController : MonoBehaviour
 
     private void ErrorOnRegister(string msg)
     {
+        OnRegisterFailed(new Config.APIResponse(false, msg));
     }
     #endregion
 }

@@ -44,7 +44,9 @@ public class SettingsView : MonoBehaviour
             var language = languageButtons[i].gameObject.name;
             languageButtons[i].onValueChanged.AddListener((a) =>
             {
-                OnLanguageChange(language);
+                // Only the toggle turned on changes the language; the one turned off stays quiet.
+                if (a)
+                    OnLanguageChange(language);
             });
         }
 

@@ -27,15 +27,14 @@ public class SkullAnimationController : MonoBehaviour
     public AudioSource audioSource2;
     public static SkullAnimationController instance;
 
-    void Awake()
+    void OnEnable()
     {
         BoardController.OnSkullTalkStart += StartTalk;
         LorvoNex.BoardView.OnSkullLaughForWinner += StartWinnerSkullLaugh;
         LorvoNex.Player.OnPlayRandomSkullLaugh += RandomSkullLaugh;
         BoardTile.OnPlayRandomSkullLaugh += RandomSkullLaugh;
         LorvoNex.Player.OnPlayRandomSkullLaughOnly += RandomSkullLaughOnly;
-        // Last instance to wake wins; the handlers are detached in OnDisable but never reattached,
-        // so a disabled and re-enabled skull stops reacting to events.
+        // Last instance enabled wins; the handlers are detached in OnDisable and attached again here.
         instance = this;
     }
 

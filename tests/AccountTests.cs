@@ -51,13 +51,18 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void Register_TakenUsername_ShowsServersMessage()
+    public void Register_TakenUsername_ShowsServersMessage_ServerDown_ShowsTheFailure()
     {
         NewAccount("taken");
         OpenRegistration();
         FillRegistration("taken", "pw123", "pw123");
         RunUntil(() => Shown("Canvas/Registration/errorMsg"), "the error");
         Assert.Equal("Username already exists", Text("Canvas/Registration/errorMsg"));
+
+        StopServer();
+        FillRegistration("newbie", "pw123", "pw123");
+        RunUntil(() => Text("Canvas/Registration/errorMsg") == "Error Occurred! Server Timeout.", "the failure");
+        Assert.Equal("Registration", Screen);
     }
 
     [Fact]

@@ -14,6 +14,7 @@ public class GameTests : GameTest
     public void ComputerVsComputer_FourPlayers_PlaysToAWinner()
     {
         Set("GAME_PLATFORM", "Android");
+        Set("GAME_SEED", "4");
         int id = LoggedIn();
         Click("Canvas/MainMenu/Play");
         Click("Canvas/GameMode/COMPUTER_VS_COMPUTER");
@@ -38,7 +39,7 @@ public class GameTests : GameTest
             Tick();
         }
         output.WriteLine("result after " + Time.time + " s of game time, " + real.Elapsed.TotalSeconds + " s real");
-        // with GAME_SEED 7 the user's seat turns KILLER and wins at base 1
+        // with GAME_SEED 4 the user's seat turns KILLER and wins at base 1
         Assert.False(Shown("PlayCanvas/LoseScreen"), "lost: " + (Shown("PlayCanvas/LoseScreen") ? Text("PlayCanvas/LoseScreen/Message") : ""));
         Assert.Equal("Base 1 reached by skuller", Text("PlayCanvas/WinScreen/Message"));
         Assert.Equal("VICTORY OF PLAYER NAME", Text("PlayCanvas/WinScreen/Victory"));

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using Config;
 using UnityEngine;
 using Xunit;
+using Player = LorvoNex.Player;
 
 // The jobs of a person's offline game against computer players, from the menu through the "Play" views.
 public class OfflineTests : OfflineGame
@@ -99,7 +101,7 @@ public class OfflineTests : OfflineGame
     }
 
     [Fact]
-    public void Attack_OnASpaceAndOnABase_FeePaidToTheAttacker_BothMoveToBases()
+    public void Attack_OnASpaceAndOnABase_FeePaidToTheAttacker_BothMoveToBases_TooPoorToPayIsOut()
     {
         NewGame(GameMode.VS_COMPUTER, 2, PlayerColor.RED);
         var enemy = Seat(PlayerColor.GREEN);
@@ -118,6 +120,37 @@ public class OfflineTests : OfflineGame
         Assert.Equal(theirs - Statics.atackFee, enemy.melsavoBucks);
         Assert.Equal(41, enemy.currentTileIndex + 1);
         Assert.Equal(57, Me.currentTileIndex + 1);
+
+        // a computer player with less than the fee can't pay: it is out, as a person without a wallet is
+        enemy.AddToMelsavoBucks(Statics.atackFee - 1 - enemy.melsavoBucks);
+        RollFor(v => v < 4, v => { Place(enemy, 20); Place(Me, 20 - v); });
+        Play(() => !enemy.isActive, "the computer player out");
+    }
+
+    // Team play (RED and ORANGE against GREEN and BLUE): landing where a team-mate stands beside an
+    // enemy attacks the enemy alone; the team-mate keeps its skullybucks and its place on the tile.
+    [Fact]
+    public void Attack_TeamMateBesideTheEnemy_OnlyTheEnemyPays()
+    {
+        NewGame(GameMode.VS_COMPUTER, 4, PlayerColor.RED);
+        Player mate = Seat(PlayerColor.ORANGE), enemy = Seat(PlayerColor.GREEN);
+        int mine = 0, mates = 0, theirs = 0;
+        RollFor(v => v < 4, v =>
+        {
+            GameModel.instance.gameType = GameType.VS_TEAM;
+            Place(Seat(PlayerColor.BLUE), 63);
+            Place(mate, 20);
+            Place(enemy, 20);
+            Place(Me, 20 - v);
+            (mine, mates, theirs) = (Me.melsavoBucks, mate.melsavoBucks, enemy.melsavoBucks);
+        });
+        Play(() => !Board.IsMyUserTurn, "the attack");
+        Assert.Equal(mine + Statics.atackFee, Me.melsavoBucks);
+        Assert.Equal(theirs - Statics.atackFee, enemy.melsavoBucks);
+        Assert.Equal(mates, mate.melsavoBucks);
+        Assert.Equal(20, mate.currentTileIndex + 1);
+        Assert.Contains(mate.PlayerLevelObject.obj.GetComponent<PlayerObj>(),
+            Me.GetComponentInParent<PlayerController>().GetTile(19).GetComponent<BoardTile>().playerObjLst);
     }
 
     [Fact]
@@ -166,6 +199,7 @@ public class OfflineTests : OfflineGame
         Assert.True(rules.IsValidMove(176, Level.KILLER, 4));
         Assert.False(rules.IsValidMove(176, Level.KILLER, 5));
         Assert.Equal(169, Board.GetTileIndexForReverseDirection(11));      // position 12 is also 170
+        Assert.Equal(11, Board.GetTileIndexForReverseDirection(169));
         Place(Seat(PlayerColor.GREEN), 17);
         Assert.Equal(25, Board.GetNextUnoccupiedBaseIndex(10, Level.BASERUNNER));
         Assert.Equal(9, Board.GetPreviousUnoccupiedBaseIndex(20));
@@ -204,5 +238,25 @@ public class OfflineTests : OfflineGame
         EndTurn();
         if (value < 6)
             Assert.Equal(value == 5 ? 9 : 2 + value, Me.currentTileIndex + 1);
+
+        // a computer player's reroll is rolled, even with a jail card held (the card is for a first roll)
+        Player ai = Seat(PlayerColor.GREEN);
+        FieldInfo cards = typeof(Player).GetField("numberOfGOJCards", BindingFlags.NonPublic | BindingFlags.Instance);
+        tilt = () =>
+        {
+            DiceSwipeControl.OnDiceRollCompleted -= tilt;
+            cards.SetValue(ai, 1);
+            DiceController.instance.diceList[0].transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+        };
+        DiceSwipeControl.OnDiceRollCompleted += tilt;
+        try
+        {
+            Play(() => MyRoll, "the computer player's turn");
+        }
+        finally
+        {
+            DiceSwipeControl.OnDiceRollCompleted -= tilt;
+        }
+        Assert.Equal(1, cards.GetValue(ai));
     }
 }

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
 // The rules the jobs rest on: the stored login and its expiry, the server's payment status, the
-// converter's limits, spending versus adding, and the purchase-failed branch.
+// converter's limits, spending versus adding, the purchase-failed branch, and the shuffled decks.
 public class RuleTests : GameTest
 {
     const string Menu = "Canvas/MainMenu/";
@@ -114,5 +116,20 @@ public class RuleTests : GameTest
         Assert.Equal("Server Error Occurred!", Message);
         Assert.Equal(opened, Application.lastOpenedURL);
         Assert.False(Shown("Canvas/Loading"));
+    }
+
+    // The master deals the decks at a game's start (CreateRandomDecks): every order of the cards is
+    // about equally likely.
+    [Fact]
+    public void Decks_EveryOrderAboutEquallyLikely()
+    {
+        Start();
+        GameModel.instance.cards = new List<Config.CardType> { Config.CardType.MOVE_1_SPACE, Config.CardType.MOVE_3_SPACE, Config.CardType.MOVE_5_SPACE };
+        var counts = new Dictionary<string, int>();
+        for (int i = 0; i < 30000; i++)
+            foreach (string deck in GameModel.instance.CreateRandomDecks().ToString().Split('~'))
+                counts[deck] = counts.GetValueOrDefault(deck) + 1;
+        Assert.Equal(6, counts.Count);
+        Assert.All(counts.Values, n => Assert.InRange(n, 9400, 10600));
     }
 }

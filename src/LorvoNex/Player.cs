@@ -725,6 +725,8 @@ namespace LorvoNex
             if (isAIPlayer)
             {
                 Debug.Log("44");
+                // A computer player has no wallet to offer, so it goes out as a person who can't pay does.
+                Eleminated("Not enough Skullbucks to save");
                 return true;
             }
             Debug.Log("55");

@@ -165,8 +165,9 @@ namespace LorvoNex
                 return;
             }
 
-            // Auto-play prefers a jail card whenever one is held. Null data means a plain roll.
-            if ((data as Config.RollDiceParams).gojCardCount > 0)
+            // Auto-play prefers a jail card whenever one is held, but not on a reroll, where the
+            // jail-card panel is hidden. Null data means a plain roll.
+            if ((data as Config.RollDiceParams).gojCardCount > 0 && !(data as Config.RollDiceParams).reroll)
                 CallGOJCardSelected();
             else
                 OnRollButtonClicked();

@@ -103,6 +103,8 @@ namespace UnityEngine
                 done = true;
             });
         }
+        // The reply is held in managed memory only; nothing else to release.
+        public void Dispose() { }
     }
 }
 
