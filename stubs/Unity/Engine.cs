@@ -142,9 +142,8 @@ namespace UnityEngine
 
         static bool Ready(Coroutine c)
         {
-            object w = c.waitFor;
             bool laterFrame = c.yieldFrame < Time.frameCount;
-            switch (w)
+            switch (c.waitFor)
             {
                 case WaitForEndOfFrame _: return phase == Phase.EndOfFrame && (laterFrame || c.yieldPhase != Phase.EndOfFrame);
                 case WaitForFixedUpdate _: return phase == Phase.Fixed && laterFrame;
