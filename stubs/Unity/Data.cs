@@ -105,10 +105,9 @@ namespace UnityEngine
 
         public static void Save()
         {
-            var data = Values;
             Directory.CreateDirectory(Folder);
             string tmp = FilePath + ".tmp";
-            File.WriteAllText(tmp, JsonSerializer.Serialize(data));
+            File.WriteAllText(tmp, JsonSerializer.Serialize(Values));
             File.Move(tmp, FilePath, true);
         }
     }
