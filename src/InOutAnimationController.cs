@@ -106,10 +106,10 @@ public class InOutAnimationController : MonoBehaviour
     {
         GameObject obj = details.obj;
         float initPos = obj.transform.position.x;
-        float displaceAmt = initPos - details.displacement;
-        Vector3 temp = obj.transform.position;
-        temp.x = displaceAmt;
-        obj.transform.position = temp;
+        float startX = initPos - details.displacement;
+        Vector3 startPosition = obj.transform.position;
+        startPosition.x = startX;
+        obj.transform.position = startPosition;
         obj.transform.DOMoveX(initPos, details.duration);
     }
 
@@ -117,10 +117,10 @@ public class InOutAnimationController : MonoBehaviour
     {
         GameObject obj = details.obj;
         float initPos = obj.transform.position.x;
-        float displaceAmt = initPos + details.displacement;
-        Vector3 temp = obj.transform.position;
-        temp.x = displaceAmt;
-        obj.transform.position = temp;
+        float startX = initPos + details.displacement;
+        Vector3 startPosition = obj.transform.position;
+        startPosition.x = startX;
+        obj.transform.position = startPosition;
         obj.transform.DOMoveX(initPos, details.duration);
     }
 
@@ -128,10 +128,10 @@ public class InOutAnimationController : MonoBehaviour
     {
         GameObject obj = details.obj;
         float initPos = obj.transform.position.y;
-        float displaceAmt = initPos + details.displacement;
-        Vector3 temp = obj.transform.position;
-        temp.y = displaceAmt;
-        obj.transform.position = temp;
+        float startY = initPos + details.displacement;
+        Vector3 startPosition = obj.transform.position;
+        startPosition.y = startY;
+        obj.transform.position = startPosition;
         obj.transform.DOMoveY(initPos, details.duration);
     }
 
@@ -139,10 +139,10 @@ public class InOutAnimationController : MonoBehaviour
     {
         GameObject obj = details.obj;
         float initPos = obj.transform.position.y;
-        float displaceAmt = initPos - details.displacement;
-        Vector3 temp = obj.transform.position;
-        temp.y = displaceAmt;
-        obj.transform.position = temp;
+        float startY = initPos - details.displacement;
+        Vector3 startPosition = obj.transform.position;
+        startPosition.y = startY;
+        obj.transform.position = startPosition;
         obj.transform.DOMoveY(initPos, details.duration);
     }
 
