@@ -60,9 +60,7 @@ public class SkullAnimationController : MonoBehaviour
         audioSource.clip = skullAudio[(int)SkullAudio.GoodLuck];
         audioSource.Play();
 
-        // The wait uses the length of clip 0, not the GoodLuck clip that is playing, so both must
-        // stay at the same index.
-        StartCoroutine(SkullAudioAnimationEnd(skullAudio[0].length));
+        StartCoroutine(SkullAudioAnimationEnd(skullAudio[(int)SkullAudio.GoodLuck].length));
     }
 
     IEnumerator SkullAudioAnimationEnd(float time)
