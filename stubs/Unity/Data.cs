@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        static string deviceId;
+        static string cachedFileAndId;
         // GAME_DEVICE_ID, else an id made once and kept in the prefs folder.
         public static string deviceUniqueIdentifier
         {
@@ -40,7 +40,7 @@ namespace UnityEngine
                 string env = Environment.GetEnvironmentVariable("GAME_DEVICE_ID");
                 if (!string.IsNullOrEmpty(env)) return env;
                 string file = Path.Combine(PlayerPrefs.Folder, "device-id");
-                if (deviceId != null && deviceId.StartsWith(file + "|")) return deviceId.Substring(file.Length + 1);
+                if (cachedFileAndId != null && cachedFileAndId.StartsWith(file + "|")) return cachedFileAndId.Substring(file.Length + 1);
                 string id = File.Exists(file) ? File.ReadAllText(file).Trim() : "";
                 if (id.Length == 0)
                 {
@@ -48,7 +48,7 @@ namespace UnityEngine
                     Directory.CreateDirectory(PlayerPrefs.Folder);
                     File.WriteAllText(file, id);
                 }
-                deviceId = file + "|" + id;
+                cachedFileAndId = file + "|" + id;
                 return id;
             }
         }
