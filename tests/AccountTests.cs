@@ -2,7 +2,7 @@ using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the account jobs, through the login and register screens as a person uses them.
+// The account: registering, logging in and out, through the login and register screens as a person uses them.
 public class AccountTests : GameTest
 {
     void OpenRegistration()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
-// Issue 6: a whole COMPUTER_VS_COMPUTER game with 4 players through the scenes "Main" and "Play".
+// A whole COMPUTER_VS_COMPUTER game with 4 players through the scenes "Main" and "Play".
 public class GameTests : GameTest
 {
     readonly ITestOutputHelper output;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Issue 8: profile, store and menu jobs after a login, through the main menu's screens.
+// Profile, store and menu after a login, through the main menu's screens.
 public class MenuTests : GameTest
 {
     const string Menu = "Canvas/MainMenu/";

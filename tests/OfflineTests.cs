@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Player = LorvoNex.Player;
 
-// The jobs of a person's offline game against computer players, from the menu through the "Play" views.
+// A person's offline game against computer players, from the menu through the "Play" views.
 public class OfflineTests : OfflineGame
 {
     [Fact]
