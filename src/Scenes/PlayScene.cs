@@ -22,8 +22,7 @@ public static partial class PlayScene
 
     public static void Build()
     {
-        GameObject prefabRoot = Root("PlayPrefabs");
-        prefabs = prefabRoot.transform;
+        prefabs = Root("PlayPrefabs").transform;
         GameObject board = Root("Board");
         GameObject ui = Root("PlayCanvas");
 
