@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// The rules the screens rest on: the stored login and its expiry, the server's payment status, the
+// The rules the game rests on: the stored login and its expiry, the server's payment status, the
 // converter's limits, spending versus adding, the purchase-failed branch, and the shuffled decks.
 public class RuleTests : GameTest
 {
