@@ -17,8 +17,8 @@ public class LoginController : MonoBehaviour
     {
         get
         {
-            bool platform = PlayerPrefs.HasKey("platform") && PlayerPrefs.GetInt("platform") == ((int)Platform.FB);
-            return FB.IsLoggedIn || platform;
+            bool storedFBLogin = PlayerPrefs.HasKey("platform") && PlayerPrefs.GetInt("platform") == ((int)Platform.FB);
+            return FB.IsLoggedIn || storedFBLogin;
         }
     }
 
