@@ -37,12 +37,12 @@ public class CurrencyConverterController : MonoBehaviour
         Utils.ShowScreen("Currency Converter");
     }
 
-    public void Increase_Descrease(bool IsAmt, string skullybuckAmountText)
+    public void Increase_Descrease(bool increase, string skullybuckAmountText)
     {
         int skullybucks = UserProfileModel.instance.skullybucks;
 
         int currentMelsavoBuckAmount = int.Parse(skullybuckAmountText);
-        if (IsAmt)
+        if (increase)
         {
             if (skullybucks >= currentMelsavoBuckAmount + 1000)
             {
