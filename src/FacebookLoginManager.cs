@@ -183,18 +183,18 @@ public class FacebookLoginManager : MonoBehaviour
 
                 // The Graph profile reply replaces _FBLoginResponse, so the token is held here and
                 // put back afterwards.
-                string tempFbToken = _FBLoginResponse.access_token;
+                string loginAccessToken = _FBLoginResponse.access_token;
                 _FBLoginResponse = JsonUtility.FromJson<FBLoginResponse>(webRequest.downloadHandler.text);
                 // Subscribers get the profile object before the token is restored onto it.
                 if (loginSuccess != null)
                 {
                     loginSuccess(_FBLoginResponse);
                 }
-                _FBLoginResponse.access_token = tempFbToken;
+                _FBLoginResponse.access_token = loginAccessToken;
                 print("temp token is set");
                 if(!string.IsNullOrEmpty(_FBLoginResponse.access_token))
                 {
-                    PlayerPrefs.SetString("fbToken", tempFbToken.ToString());
+                    PlayerPrefs.SetString("fbToken", loginAccessToken);
                     PlayerPrefs.SetString("fbtkn", _FBLoginResponse.access_token);
                 }
                 // Read back from prefs, so if no token was saved this keeps the earlier stored
