@@ -42,10 +42,10 @@ public class SettingsView : MonoBehaviour
             // Copied into a local so each listener keeps its own language name; the toggle's
             // GameObject name must match a language name.
             var language = languageButtons[i].gameObject.name;
-            languageButtons[i].onValueChanged.AddListener((a) =>
+            languageButtons[i].onValueChanged.AddListener((isOn) =>
             {
                 // Only the toggle turned on changes the language; the one turned off stays quiet.
-                if (a)
+                if (isOn)
                     OnLanguageChange(language);
             });
         }
