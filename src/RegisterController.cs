@@ -100,8 +100,7 @@ public class RegisterController : MonoBehaviour
     /// <param name="obj"></param>
     private void ProcessRegisterAPIData(object obj)
     {
-        Config.APIResponse response = null;
-        response = JsonUtility.FromJson<Config.APIResponse>((string)obj);
+        Config.APIResponse response = JsonUtility.FromJson<Config.APIResponse>((string)obj);
 
         if (response.status == true)
         {

@@ -88,14 +88,14 @@ public class SessionManager : MonoBehaviour
         if (!isSessionOn)
             return;
 
-        var _form = new WWWForm();
-        _form.AddField("userid", (int)data);
-        _form.AddField("deviceId", SystemInfo.deviceUniqueIdentifier);
+        var form = new WWWForm();
+        form.AddField("userid", (int)data);
+        form.AddField("deviceId", SystemInfo.deviceUniqueIdentifier);
 
         var worker = Utils.CreateCoroutineWorker();
         worker.OnCoroutineCompleted += ProcessSessionAPIResult;
         worker.OnCoroutineError += SessionFailed;
-        worker.StartProcessingAPI(verfiySessionURL, _form);
+        worker.StartProcessingAPI(verfiySessionURL, form);
     }
 
 
@@ -105,9 +105,7 @@ public class SessionManager : MonoBehaviour
         if (!isSessionOn)
             return;
 
-        Config.APIResponse response = null;
-
-        response = JsonUtility.FromJson<Config.APIResponse>((string)obj);
+        Config.APIResponse response = JsonUtility.FromJson<Config.APIResponse>((string)obj);
 
         // The session stays valid only while the server reports this device as the user's device.
         // Any other device, or a failed status, ends it.
