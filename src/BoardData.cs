@@ -70,8 +70,8 @@ public class BoardData : MonoBehaviour {
     get {
       // True once no competing active player has a turn id above the current one, i.e. the battle
       // has reached the last competitor.
-      var flag = players.Find(x => x.isCompetingFTBattle && x.isActive && x.myTurnId > currentTurn);
-      if (flag == null) {
+      var laterCompetitor = players.Find(x => x.isCompetingFTBattle && x.isActive && x.myTurnId > currentTurn);
+      if (laterCompetitor == null) {
         return true;
       }
       return false;
@@ -272,12 +272,12 @@ public class BoardData : MonoBehaviour {
 
   public string GetActivePlayersList() {
     var activePlayers = players.FindAll(x => x.isActive);
-    string flag = "";
+    string userIdList = "";
     foreach (var p in activePlayers) {
-      flag += p.userId + ",";
+      userIdList += p.userId + ",";
     }
-    flag = flag.TrimEnd(",".ToCharArray());
-    return flag;
+    userIdList = userIdList.TrimEnd(",".ToCharArray());
+    return userIdList;
   }
 
   /// <summary>
@@ -298,7 +298,7 @@ public class BoardData : MonoBehaviour {
   /// </summary>
   /// <returns>distance to next base</returns>
   public int GetNextBase(int currentTileIndex, Config.Level level, int nxt = 1, bool fromCard = false) {
-    int flag = 0;
+    int basePosition = 0;
     int count = 0;
     // Index 0 is skipped; bases past index 11 are read by their second position, the one on the
     // later lap.
@@ -312,15 +312,15 @@ public class BoardData : MonoBehaviour {
       // base at 9 gives a distance of 9 - 5 = 4.
       if (curIndex > currentTileIndex + 1) {
         count++;
-        flag = curIndex;
+        basePosition = curIndex;
         if (count == nxt)
           break;
       }
     }
     // When fewer than nxt bases lie ahead, a card move goes one step past the last base found.
     if (count != nxt && fromCard)
-      flag += 1;
-    return flag - (currentTileIndex + 1);
+      basePosition += 1;
+    return basePosition - (currentTileIndex + 1);
   }
   /// <summary>
   /// to get index distance to next un occuiped base
@@ -328,7 +328,7 @@ public class BoardData : MonoBehaviour {
   /// </summary>
   /// <returns>base tile index</returns>
   public int GetNextUnoccupiedBaseIndex(int currentTileIndex, Config.Level level, int nxt = 1) {
-    int flag = 0;
+    int basePosition = 0;
     int count = 0;
     var realNXT = nxt;
     var fakeNXT = nxt;
@@ -347,13 +347,13 @@ public class BoardData : MonoBehaviour {
         }
         if (fakeNXT > 1)
           fakeNXT--;
-        flag = curIndex;
+        basePosition = curIndex;
         if (count == realNXT)
           break;
       }
     }
     // Returns a 1-based position, not a distance, and 0 when no base lies ahead.
-    return flag;
+    return basePosition;
   }
   /// <summary>
   /// to get index of previous un occuiped base
@@ -361,7 +361,7 @@ public class BoardData : MonoBehaviour {
   /// </summary>
   /// <returns>base tile index</returns>
   public int GetPreviousUnoccupiedBaseIndex(int currentTileIndex, int prev = 1) {
-    int flag = 0;
+    int basePosition = 0;
     int count = 0;
     var fakePrev = prev;
     for (int i = baseTiles.Count - 1; i >= 0; i--) {
@@ -377,22 +377,22 @@ public class BoardData : MonoBehaviour {
         // when none is behind.
         if (tilef.playerObjLst.Count > 0)
           fakePrev++;
-        flag = curIndex;
+        basePosition = curIndex;
         if (count == fakePrev)
           break;
       }
     }
-    return flag;
+    return basePosition;
   }
 
   public void SetDecks(object data) {
     deckDataStr = data.ToString();
     // Format is "silver~gold", each a comma list of ints; any part after the second overwrites
     // gold, and a bad number makes int.Parse throw.
-    var tempdata = data.ToString().Split("~".ToCharArray());
+    var deckLists = data.ToString().Split("~".ToCharArray());
     deckData = new Config.DeckData();
-    for (int i = 0; i < tempdata.Length; i++) {
-      var splitlist = tempdata[i].Split(",".ToCharArray());
+    for (int i = 0; i < deckLists.Length; i++) {
+      var splitlist = deckLists[i].Split(",".ToCharArray());
       List<int> list = new List<int>();
       for (int j = 0; j < splitlist.Length; j++) {
         list.Add(int.Parse(splitlist[j]));
@@ -406,26 +406,26 @@ public class BoardData : MonoBehaviour {
   }
 
   public int GetLastBase(int currentTileIndex, Config.Level level) {
-    int flag = 0;
+    int lastBasePosition = 0;
 
     if (level == Config.Level.BASERUNNER) {
       // The middle of baseTiles marks the end of the baserunner lap, and the killer ends on the
       // second position of the first base.
-      flag = baseTiles[baseTiles.Count / 2].GetComponent<BoardTile>().locatorIndexes[0];
+      lastBasePosition = baseTiles[baseTiles.Count / 2].GetComponent<BoardTile>().locatorIndexes[0];
     } else {
-      flag = baseTiles[0].GetComponent<BoardTile>().locatorIndexes[1];
+      lastBasePosition = baseTiles[0].GetComponent<BoardTile>().locatorIndexes[1];
     }
-    return flag - (currentTileIndex + 1);
+    return lastBasePosition - (currentTileIndex + 1);
   }
 
   public int GetLastBaseIndex(Config.Level level) {
-    int flag = 0;
+    int lastBasePosition = 0;
     if (level == Config.Level.BASERUNNER) {
-      flag = baseTiles[baseTiles.Count / 2].GetComponent<BoardTile>().locatorIndexes[0];
+      lastBasePosition = baseTiles[baseTiles.Count / 2].GetComponent<BoardTile>().locatorIndexes[0];
     } else {
-      flag = baseTiles[0].GetComponent<BoardTile>().locatorIndexes[1];
+      lastBasePosition = baseTiles[0].GetComponent<BoardTile>().locatorIndexes[1];
     }
-    return flag;
+    return lastBasePosition;
   }
 
   public bool IsGameOver() {
@@ -506,14 +506,14 @@ public class BoardData : MonoBehaviour {
       var indexs = tiles[i].GetComponent<BoardTile>().locatorIndexes;
       // A tile at 2 positions flips to the other one; with 4 the match is mirrored, e.g. a match
       // in slot 0 maps to slot 3.
-      var num = indexs.FindIndex(x => x == currentIndex + 1);
-      if (num > -1) {
+      var matchSlot = indexs.FindIndex(x => x == currentIndex + 1);
+      if (matchSlot > -1) {
         switch (indexs.Count) {
           case 2:
-            currentIndex = indexs[1 - num] - 1;
+            currentIndex = indexs[1 - matchSlot] - 1;
             break;
           case 4:
-            currentIndex = indexs[(4 - num) - 1] - 1;
+            currentIndex = indexs[(4 - matchSlot) - 1] - 1;
             break;
         }
         break;
