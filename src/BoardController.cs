@@ -585,16 +585,16 @@ public class BoardController : MonoBehaviour
         string tiePlayers = "";
         if (winnersInFTBattle.Count > 1)
         {
-            foreach (Player temp in playersInFTBattle)
+            foreach (Player player in playersInFTBattle)
             {
-                if (!winnersInFTBattle.Contains(temp))
+                if (!winnersInFTBattle.Contains(player))
                 {
-                    OnPlayerOutOfFTBattle(temp.myTurnId);
+                    OnPlayerOutOfFTBattle(player.myTurnId);
                 }
                 else
                 {
-                    tiePlayers += temp.myTurnId.ToString() + ",";
-                    OnSetPlayerDiceValue(temp.myTurnId, 0);
+                    tiePlayers += player.myTurnId.ToString() + ",";
+                    OnSetPlayerDiceValue(player.myTurnId, 0);
                 }
             }
             debugText.text = "Tie between players : " + tiePlayers;
