@@ -104,8 +104,8 @@ public class HoldGOJCardView : MonoBehaviour
     void OnButtonSelected(object obj)
     {
         // "Hold" sends true. Any other value sends false, which means use the card.
-        bool on = obj.ToString() == "Hold" ? true : false;
-        OnCallHoldGOJCardRPC(on);
+        bool isHold = obj.ToString() == "Hold" ? true : false;
+        OnCallHoldGOJCardRPC(isHold);
         ShowHoldCardUI(false);
 
         // Colours are reset after the choice is sent, so the next showing starts with white
