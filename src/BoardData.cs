@@ -488,14 +488,14 @@ public class BoardData : MonoBehaviour {
   public string GetSyncData() {
     var syncData = CreateSyncData();
     var serializer = new XmlSerializer(typeof(Config.SyncData));
-    string str = "";
+    string syncXml = "";
     using (var stringWriter = new StringWriter()) {
       serializer.Serialize(stringWriter, syncData);
-      str = stringWriter.ToString();
+      syncXml = stringWriter.ToString();
     }
     // Also writes the XML into the room property "syncData" so other clients can read it.
-    PhotonModel.instance.SetPhotonRoomProperty("syncData", str);
-    return str;
+    PhotonModel.instance.SetPhotonRoomProperty("syncData", syncXml);
+    return syncXml;
   }
   /// <summary>
   /// to get tile index for reverse direction
