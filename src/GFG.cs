@@ -4,8 +4,8 @@ using UnityEngine;
 class GFG
 {
     /// <summary>
-    /// Returns the multiple of m nearest to n. On a tie it returns the upper one, e.g. n=13, m=4:
-    /// lower 12, upper 16, so 12. Throws when m is 0.
+    /// Returns the multiple of m nearest to n. On a tie it returns the upper one, e.g. n=14, m=4:
+    /// lower 12, upper 16, so 16. Throws when m is 0.
     /// </summary>
     public static int closestNumber(int n, int m)
     {
