@@ -18,13 +18,13 @@ public class LoadHomeScene : MonoBehaviour
     {
         
         // The message box is stretched to fill the root canvas and drawn on top of the other UI.
-        var cls = Utils.CreateMessageBox(false, "Do you want to exit current game?", false);
-        cls.transform.SetParent(transform.root);
-        cls.transform.SetAsLastSibling();
-        cls.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-        cls.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-        cls.transform.localScale = Vector3.one;
-        cls.OnOkClicked += ExitGame;
+        var messageBox = Utils.CreateMessageBox(false, "Do you want to exit current game?", false);
+        messageBox.transform.SetParent(transform.root);
+        messageBox.transform.SetAsLastSibling();
+        messageBox.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+        messageBox.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+        messageBox.transform.localScale = Vector3.one;
+        messageBox.OnOkClicked += ExitGame;
         Utils.PlaySound("ButtonClick");
         
     }
