@@ -427,8 +427,7 @@ namespace LorvoNex
             {
                 if (diceValue == 5)
                 {
-                    int nextValue = playerController.NextBase(currentTileIndex, level, 1);
-                    diceValue = nextValue;
+                    diceValue = playerController.NextBase(currentTileIndex, level, 1);
                 }
                 CompletePlayerMove();
                 return;
@@ -452,8 +451,7 @@ namespace LorvoNex
 
                 if (diceValue == 5)
                 {
-                    int nextValue = playerController.NextBase(currentTileIndex, level, 1);
-                    diceValue = nextValue;
+                    diceValue = playerController.NextBase(currentTileIndex, level, 1);
                 }
                 else if (diceValue == 6)
                 {
