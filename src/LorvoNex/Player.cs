@@ -872,10 +872,10 @@ namespace LorvoNex
                 OnStartRollAnimation(1, melsavoBucks, amount);
             }
             melsavoBucks += amount;
-            bool status = melsavoBucks > 0;
+            bool hasMoney = melsavoBucks > 0;
             if (!isMyPlayer)
             {
-                OnSetBorrowMoneyView(status,teamId);
+                OnSetBorrowMoneyView(hasMoney,teamId);
             }
             turnSkullObj.SkullBucks.transform.GetComponentInChildren<Text>().text = melsavoBucks.ToString();
         }
@@ -1136,25 +1136,25 @@ namespace LorvoNex
             {
                 return;
             }
-            bool status = false;
+            bool myUserWon = false;
             if (isTeamPlay && teamId == winnerTeamId)
             {
-                status = true;
+                myUserWon = true;
             }
             else if (!isTeamPlay && currentTurnId == myTurnId)
             {
-                status = true;
+                myUserWon = true;
             }
             CoroutineWorker cWorker = Utils.CreateCoroutineWorker();
             cWorker.OnCoroutineCompleted += WaitAndDeclareWinner;
-            cWorker.objData = status;
+            cWorker.objData = myUserWon;
             cWorker.StartWaitCoroutine(1);
         }
 
         void WaitAndDeclareWinner(object data)
         {
-            bool status = (bool)data;
-            OnDeclareWinner(status, "Base 1 reached by skuller");            
+            bool myUserWon = (bool)data;
+            OnDeclareWinner(myUserWon, "Base 1 reached by skuller");            
         }
 
         void PlayerExitGame(int userId, int eleminatedPlayerTurnId, int turnId, string message)
