@@ -17,11 +17,10 @@ public class WaitingModel : MonoBehaviour
 
     public GameObject GetPlayerHolderPanel()
     {
-        GameObject _panelObj = playerPanels.Find(x => (x.GetComponent<WaitingPanelView>().noOfPlayers == TotalPlayers && x.GetComponent<WaitingPanelView>().type == CurrentGameType));
-        return _panelObj;
+        return playerPanels.Find(x => (x.GetComponent<WaitingPanelView>().noOfPlayers == TotalPlayers && x.GetComponent<WaitingPanelView>().type == CurrentGameType));
     }
 
-    public bool IsPlayerDetailsObjUnoccupied(GameObject obj)
+    public bool IsPlayerDetailsObjOccupied(GameObject obj)
     {
         return playersOccupiedInCurrentPanel.Contains(obj);
     }
