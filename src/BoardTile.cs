@@ -320,7 +320,6 @@ public class BoardTile : MonoBehaviour
     void TransformKillerComplete(System.Object obj)
     {
         Config.PlayerTileTaskDetail detObj = obj as Config.PlayerTileTaskDetail;
-        int currentTurn = detObj.currentTurn;
         PlayerObj playerObj = detObj.playerObj;
 
         AddPlayerToTile(gameObject, playerObj.myPlayer.PlayerLevelObject.obj);
@@ -423,10 +422,9 @@ public class BoardTile : MonoBehaviour
         else
         {
             int currentTurn = BoardData.instance.CurrentPlayerTurn;
-            PlayerObj eachPlayerObj = playerObj;
 
             //Only current turn is playing
-            if (eachPlayerObj.myPlayer.myTurnId != currentTurn)
+            if (playerObj.myPlayer.myTurnId != currentTurn)
             {
                 return;
             }
