@@ -129,22 +129,22 @@ public class GameModel : MonoBehaviour
         for (int i = 0; i < _deck.Count; i++)
         {
             var rand = UnityEngine.Random.Range(i, _deck.Count);
-            var obj = _deck[i];
+            var card = _deck[i];
             _deck[i] = _deck[rand];
-            _deck[rand] = obj;
+            _deck[rand] = card;
         }
-        List<int> _temp = new List<int>();
+        List<int> _cardIds = new List<int>();
         for (int i = 0; i < _deck.Count; i++)
         {
-            _temp.Add((int)_deck[i]);
+            _cardIds.Add((int)_deck[i]);
         }
-        return _temp;
+        return _cardIds;
     }
     private string RandomDeckString()
     {
-        List<int> _temp = RandomDeck();
+        List<int> _cardIds = RandomDeck();
         string _result = "";
-        foreach (var item in _temp)
+        foreach (var item in _cardIds)
         {
             _result += item.ToString() + ",";
         }
