@@ -92,8 +92,8 @@ public class GameModel : MonoBehaviour
     public void SetGlobalMode()
     {
         bool _result;
-        bool _allowedGlobal = bool.TryParse(PhotonNetwork.CurrentRoom.CustomProperties["ig"].ToString(), out _result);
-        isGlobal = !_allowedGlobal ? false : _result;
+        bool _parsed = bool.TryParse(PhotonNetwork.CurrentRoom.CustomProperties["ig"].ToString(), out _result);
+        isGlobal = !_parsed ? false : _result;
     }
     public void SetGlobalMode(bool global)
     {
