@@ -179,10 +179,10 @@ namespace LorvoNex
 
             getOutOfJailZoneUI.transform.GetComponent<Image>().color = Color.red;
 
-            var roll = Utils.CreateCoroutineWorker();
-            roll.objData = "GOJ";
-            roll.OnCoroutineCompleted += OnButtonSelected;
-            roll.StartWaitCoroutine(0.5f);
+            var worker = Utils.CreateCoroutineWorker();
+            worker.objData = "GOJ";
+            worker.OnCoroutineCompleted += OnButtonSelected;
+            worker.StartWaitCoroutine(0.5f);
 
         }
 
