@@ -269,8 +269,8 @@ public class PhotonModel : PhotonModelHelper
         string _result = "";
         for (int i = 0; i < length; i++)
         {
-            char m = (char)Random.Range(97, 123);
-            _result += m;
+            char letter = (char)Random.Range(97, 123);
+            _result += letter;
         }
         return _result;
     }
@@ -280,8 +280,8 @@ public class PhotonModel : PhotonModelHelper
         string _result = "";
         for (int i = 0; i < length; i++)
         {
-            int m = Random.Range(1, 9);
-            _result += m;
+            int digit = Random.Range(1, 9);
+            _result += digit;
         }
         return _result;
     }
