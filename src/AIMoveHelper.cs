@@ -146,15 +146,15 @@ public class AIMoveHelper : MonoBehaviour
     int GetMoveValueForNumberCard(int _dice1, int _dice2)
     {
         int cardValue = 6;
-        int _dice = (_dice1 == cardValue) ? _dice2 : _dice1;
+        int numberDice = (_dice1 == cardValue) ? _dice2 : _dice1;
 
-        bool Dice_Hit_Player = DiceHitPlayer(_dice);
+        bool Dice_Hit_Player = DiceHitPlayer(numberDice);
 
         int moveValue = cardValue;
 
         if (Dice_Hit_Player)
         {
-            moveValue = _dice;
+            moveValue = numberDice;
         }
 
         return moveValue;
@@ -166,15 +166,15 @@ public class AIMoveHelper : MonoBehaviour
     int GetMoveValueForNumberBase(int _dice1, int _dice2)
     {
         int baseValue = 5;
-        int _dice = (_dice1 == baseValue) ? _dice2 : _dice1;
+        int numberDice = (_dice1 == baseValue) ? _dice2 : _dice1;
 
-        bool Dice_Hit_Player = DiceHitPlayer(_dice);
+        bool Dice_Hit_Player = DiceHitPlayer(numberDice);
         bool NextBase_Hit_Player = NextBaseHitPlayer();
 
         int moveValue = baseValue;
         if (Dice_Hit_Player && !NextBase_Hit_Player)
         {
-            moveValue = _dice;
+            moveValue = numberDice;
         }
 
         return moveValue;
