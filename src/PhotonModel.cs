@@ -211,8 +211,8 @@ public class PhotonModel : PhotonModelHelper
 
     public void UpdateAckRoomProperty(string userId, string property)
     {
-        object _obj = GetRoomProperty(property);
-        string _newValue = _obj == null ? "" : _obj.ToString();
+        object _oldValue = GetRoomProperty(property);
+        string _newValue = _oldValue == null ? "" : _oldValue.ToString();
 
         _newValue = string.Concat(_newValue, ",", userId);
         _newValue = _newValue.Trim(",".ToCharArray());
