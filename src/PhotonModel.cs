@@ -158,16 +158,16 @@ public class PhotonModel : PhotonModelHelper
 
     public Player GetPlayerById(string user_id)
     {
-        Player myPlayer = null;
+        Player player = null;
         for (int i = 0; i < PhotonNetwork.PlayerList.Length; i++)
         {
             if (IsMyPlayer(PhotonNetwork.PlayerList[i], user_id))
             {
-                myPlayer = PhotonNetwork.PlayerList[i];
+                player = PhotonNetwork.PlayerList[i];
                 break;
             }
         }
-        return myPlayer;
+        return player;
     }
 
     public void UpdateColorsSelectedInRoom()
