@@ -1255,10 +1255,10 @@ namespace LorvoNex
         public bool MoveAttackingPlayer(Level attackedPlayerLevel)
         {
             Debug.Log("MoveAttackingPlayer>>attackedPlayerLevel="+ attackedPlayerLevel+ " my level="+ level);
-            bool status = true;
+            bool attackCompleted = true;
             if (attackedPlayerLevel == level)
             {
-                status = GoNextBase();
+                attackCompleted = GoNextBase();
                 Utils.PlaySound("KilsBaserunner");
             }
             else if (attackedPlayerLevel == Level.KILLER && level == Level.BASERUNNER)
@@ -1272,14 +1272,14 @@ namespace LorvoNex
                 }
                 else
                 {
-                    status = GoNextBase(2);
+                    attackCompleted = GoNextBase(2);
                 }
             }
             else if (attackedPlayerLevel == Level.BASERUNNER && level == Level.KILLER)
             {
                 AddPlayerToTile(currentTileIndex + 1);
             }
-            return status;
+            return attackCompleted;
         }
 
         public void SetPlayerOnReconnect()
