@@ -527,7 +527,7 @@ public class PhotonController : PhotonControllerHelper
     }
     #endregion
 
-    #region Rrrorr
+    #region RoomAckTimer
 
     private void StartRoomAckTimer(string ackScenario)
     {
